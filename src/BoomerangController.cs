@@ -1,0 +1,25 @@
+using UnityEngine;
+using BansheeGz.BGSpline.Components;
+using BansheeGz.BGSpline.Curve;
+
+public class BoomerangController : MonoBehaviour
+{
+    public BGCcCursor BoomerangCurve;
+    public Transform BoomerangTransform;
+    public float BoomerangRotationSpeed  = 1;
+	
+    void Start()
+    {
+	
+    }
+	
+    void Update ()
+    {
+        // The cursor's position along the curve drives the position; its movement is left to the
+        // cursor component.
+        Vector3 NewPosition = BoomerangCurve.CalculatePosition();
+        BoomerangTransform.position = NewPosition;
+        // Spins by a fixed angle each frame, so the spin speed depends on the frame rate.
+        BoomerangTransform.Rotate(0,0,BoomerangRotationSpeed);
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class PrefabInstance : MonoBehaviour {
+
+    public GameObject prefab;
+
+}
