@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// Holds at most one component per exact runtime type, compared with GetType, so subclasses count
 /// as different types.
 /// </summary>
-public class Entities : Singleton<Entities> {
+public class Entities : PrefabSingleton<Entities> {
 
    
 	public static bool RegisterComponent (Component component, bool forced = false)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Teltavex.AssetBundleHelper;
 
 public class ForceAtPointCointainer
 {

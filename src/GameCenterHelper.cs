@@ -1,5 +1,4 @@
 using UnityEngine;
-using Teltavex.AssetBundleHelper;
 using Teltavex.WorkSpacer;
 
 public class GameCenterHelper : WorkSpacerWorker

@@ -148,8 +148,6 @@ public class GameUIController : StateKitLite<UIStates>
 
 	[Header("Utils")]
 	public Material UIGrayscaleMaterial;
-	int currentWorldCollectedStarsOldValue = -1;
-	int currentWorldCollectedKeysOldValue = -1;
 	private int coinsCollectedSinceLevelStart;
 
 
@@ -320,8 +318,8 @@ public class GameUIController : StateKitLite<UIStates>
 
 		TitleRT.DOShakePosition (0.5f, 30, 50, 90, false, true);
 		SettingsButton.GetComponent<RectTransform> ().DOShakePosition (1f, 10, 10, 90, false, true);
-		SettingsButton.GetComponent<RectTransform> ().DOShakePosition (1f, 10, 10, 90, false, true);
-		SettingsButton.GetComponent<RectTransform> ().DOShakePosition (1f, 10, 10, 90, false, true);
+		ShopButton.GetComponent<RectTransform> ().DOShakePosition (1f, 10, 10, 90, false, true);
+		PlayButton.GetComponent<RectTransform> ().DOShakePosition (1f, 10, 10, 90, false, true);
 	}
 
 	void WorldSelect_Enter ()
@@ -580,16 +578,8 @@ public class GameUIController : StateKitLite<UIStates>
 				collectedStars++;
 			}
 		}
-		// Labels are rewritten only when the collected count changes; the -1 start values force
-		// the first write. A change in only the available total does not update the label.
-		if (currentWorldCollectedKeysOldValue != keysCollectedInCurrentWorld) {
-			currentWorldCollectedKeysOldValue = keysCollectedInCurrentWorld;
-			WorldKeysLabel.text = keysCollectedInCurrentWorld.ToString () + "/" + keysInCurrentWorldAvailable.ToString ();
-		}
-		if (currentWorldCollectedStarsOldValue != collectedStars) {
-			currentWorldCollectedStarsOldValue = collectedStars;
-			WorldStarsLabel.text = collectedStars.ToString () + "/" + starsToCollect.ToString ();
-		}
+		WorldKeysLabel.text = keysCollectedInCurrentWorld.ToString () + "/" + keysInCurrentWorldAvailable.ToString ();
+		WorldStarsLabel.text = collectedStars.ToString () + "/" + starsToCollect.ToString ();
 	}
 
 	void updateWorldSelectView ()

@@ -598,8 +598,7 @@ public class SoundController : MonoBehaviour
 
 	/// <summary>
 	/// Takes the first idle source of the five; if all are busy the sound is dropped. The index
-	/// wraps when it reaches Length - 1, so the last clip in WorldBricks is never played and a
-	/// single-clip array always plays index 0.
+	/// cycles through every clip in WorldBricks.
 	/// </summary>
 	public void PlayBrickBreakSound()
 	{
@@ -609,7 +608,7 @@ public class SoundController : MonoBehaviour
 
 			if(!brickSource.isPlaying)
 			{
-				if(currentBrickClipindex >= worldMusicList[currentWorld].WorldBricks.Length-1)
+				if(currentBrickClipindex >= worldMusicList[currentWorld].WorldBricks.Length)
 				{
 					currentBrickClipindex = 0;
 				}

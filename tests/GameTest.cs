@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using StandIn;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Base of the tests: each test starts from a new process (Host.Reset) with its own data folder, and
+/// boots the example's build list of scenes as the player does.
+/// </summary>
+public abstract class GameTest : IDisposable {
+
+	protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+	protected GameTest() {
+		Host.Reset();
+	}
+
+	/// <summary>
+	/// Configures the project, registers the example's scenes and plays from the splash until the main
+	/// scene's menu is up.
+	/// </summary>
+	protected void Boot(bool development = false) {
+		GameSetup.Configure(DataPath, development);
+		GameSetup.RegisterScenes();
+		Host.Boot();
+		Host.Run(4f);
+	}
+
+	/// <summary>
+	/// Quits (the saves are written) and starts the game again over the same data folder.
+	/// </summary>
+	protected void Restart() {
+		Host.Quit();
+		Host.Reset();
+		Boot();
+	}
+
+	/// <summary>
+	/// Registers one scene built by the test, loads it and wakes it, for a part tried on its own.
+	/// </summary>
+	protected void LoadScene(Action build) {
+		GameSetup.Configure(DataPath, false);
+		Host.RegisterScene("Test", build);
+		Host.Boot();
+		Host.Step();
+	}
+
+	/// <summary>
+	/// Builds one more scene beside what is loaded (after Boot, beside the main scene and its Grid)
+	/// and wakes it on the next frame.
+	/// </summary>
+	protected void AddScene(Action build) {
+		Host.RegisterScene("Test", build);
+		SceneManager.LoadSceneAsync("Test", LoadSceneMode.Additive);
+		Host.Step();
+	}
+
+	protected static GameUIController UI {
+		get { return Grid.Instance.GameUIController; }
+	}
+
+	protected static T Find<T>() where T : UnityEngine.Object {
+		return UnityEngine.Object.FindObjectOfType<T>();
+	}
+
+	protected static void Click(string name) {
+		Assert.True(Host.Click(name), "nothing to click named " + name);
+		Host.Step();
+	}
+
+	/// <summary>
+	/// Every test also fails when the game logged an exception on the way.
+	/// </summary>
+	public void Dispose() {
+		Exception[] errors = Host.Errors.ToArray();
+		Host.Reset();
+		if (Directory.Exists(DataPath)) {
+			Directory.Delete(DataPath, true);
+		}
+		Assert.Empty(errors);
+	}
+}
