@@ -8,9 +8,9 @@ using UnityEngine;
 /// the avatar waits at its start (-3, 3.5); a tap jumps it to the right (its start direction is
 /// left, and a tap turns it), through the key, onto the right wall, which it slides down to the
 /// right floor; it runs left over the checkpoint and the coin and falls into the spike pit. A tap
-/// while it slides down the right wall jumps it back left over the pit to the left wall, which it
-/// slides down onto the exit pad. Higher up: a 45-degree wall, the shield, the secret portal behind
-/// its breakable blocker, and the ceiling.
+/// while it slides down the right wall jumps it back left over the pit onto the 45-degree wall in
+/// the left corner, which it slides down onto the exit. Higher up: the shield, the secret portal
+/// behind its breakable blocker, and the ceiling.
 /// </summary>
 public static class LevelScenes {
 
@@ -25,14 +25,15 @@ public static class LevelScenes {
 		Art.Block("RightWall", level, new Vector2(5f, 5f), new Vector2(1f, 20f));
 		Art.Block("Ceiling", level, new Vector2(0f, 14.5f), new Vector2(9f, 1f));
 		Art.Block("FloorRight", level, new Vector2(2.5f, -0.5f), new Vector2(4f, 1f));
-		Art.Block("FloorLeft", level, new Vector2(-2.25f, -0.5f), new Vector2(1.5f, 1f));
 		Art.Block("PitFloor", level, new Vector2(-0.5f, -3f), new Vector2(2f, 1f));
 		Art.Block("Spikes", level, new Vector2(-0.5f, -2.25f), new Vector2(2f, 0.5f), 0f, "Hazard", "Default");
-		Art.Block("ObliqueWall", level, new Vector2(-3.4f, 8f), new Vector2(3f, 0.5f), -45f);
 
-		// The avatar finishes when it touches the exit; the gate above it opens as it comes near.
-		Art.Block("Exit", level, new Vector2(-3.75f, -0.5f), new Vector2(1.5f, 1f), 0f, "Exit");
-		buildGate(level, new Vector2(-3.75f, 1.5f));
+		// Left of the pit the floor is the exit (but for its edge): the avatar finishes when it touches
+		// it. A 45-degree wall in the corner above slides the avatar onto it; the gate opens near it.
+		Art.Block("Exit", level, new Vector2(-3.25f, -0.5f), new Vector2(2.5f, 1f), 0f, "Exit");
+		Art.Block("FloorLeft", level, new Vector2(-1.75f, -0.5f), new Vector2(0.5f, 1f));
+		Art.Block("ObliqueWall", level, new Vector2(-3.8f, 1.2f), new Vector2(3f, 0.3f), -45f);
+		buildGate(level, new Vector2(-3.25f, 1.5f));
 
 		buildCheckpoint(level, new Vector2(3f, 0.6f));
 		buildCoin(level, new Vector2(1.5f, 0.4f));
@@ -49,18 +50,21 @@ public static class LevelScenes {
 
 	/// <summary>
 	/// A secret level: a corridor to the right under a low ceiling, the camera moving on by itself;
-	/// the avatar comes out of the entrance portal (which only leads back), jumps the spikes and
-	/// drops onto the exit past the ledge's end.
+	/// the avatar comes out of the entrance portal (which only leads back), runs right, must jump the
+	/// spike pit, and drops off the floor's end onto the exit.
 	/// </summary>
 	public static void BuildSecretLevel() {
 		Transform level = new GameObject("SecretLevel").transform;
 
 		Art.Block("LeftWall", level, new Vector2(-6.5f, 2f), new Vector2(1f, 10f));
-		Art.Block("Floor", level, new Vector2(12f, -0.5f), new Vector2(36f, 1f));
-		Art.Block("Ceiling", level, new Vector2(15f, 6.5f), new Vector2(42f, 1f));
-		Art.Block("Spikes", level, new Vector2(10f, 0.25f), new Vector2(1f, 0.5f), 0f, "Hazard", "Default");
+		Art.Block("RightWall", level, new Vector2(36.5f, 2f), new Vector2(1f, 10f));
+		Art.Block("Ceiling", level, new Vector2(15f, 6.5f), new Vector2(43f, 1f));
+		Art.Block("Floor", level, new Vector2(1.5f, -0.5f), new Vector2(15f, 1f));
+		Art.Block("PitFloor", level, new Vector2(10f, -3f), new Vector2(2f, 1f));
+		Art.Block("Spikes", level, new Vector2(10f, -2.25f), new Vector2(2f, 0.5f), 0f, "Hazard", "Default");
+		Art.Block("FloorAfterPit", level, new Vector2(20.5f, -0.5f), new Vector2(19f, 1f));
 		Art.Block("Exit", level, new Vector2(33f, -1.5f), new Vector2(6f, 1f), 0f, "Exit");
-		buildCoin(level, new Vector2(5f, 1.5f));
+		buildCoin(level, new Vector2(5f, 0.4f));
 
 		Vector3 start = new Vector3(-4f, 1.5f, 0f);
 		buildPortal(level, start + new Vector3(0f, 0.3f, 0f), null, false);
@@ -73,7 +77,7 @@ public static class LevelScenes {
 		controller.cameraXSpeed = 1f;
 		controller.xOffsetToYMotionUpCurve = AnimationCurve.Linear(-1f, -0.05f, 1f, 0.05f);
 		controller.yOffsetToYMotionDownCurve = AnimationCurve.Linear(-1f, -0.05f, 1f, 0.05f);
-		new GameObject("CameraGradient");
+		Art.SpriteObject("CameraGradient", null, camera.transform.position + new Vector3(0, 0, 10), 10.8f, 19.2f);
 	}
 
 	// ---- the avatar ----

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using SplatterSystem;
+using StandIn;
 using Teltavex.WorkSpacer;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -112,16 +113,13 @@ public static class MainSceneBuilder {
 		splatter.grayscaleSpriteMat = Art.Material("GrayscaleSprite", "Sprites/Grayscale");
 		splatter.defaultSettings = new SplatterSettings();
 
-		// The prefabs it instantiates, kept as inactive templates under the manager.
+		// The prefabs it instantiates.
 		GameObject area = new GameObject("BitmapSplatterAreaSelective", typeof(RectTransform));
-		area.transform.SetParent(splatter.transform, false);
 		area.AddComponent<SpriteRenderer>().sprite = Art.Sprite("SplatterArea");
 		area.AddComponent<SplatterArea>();
-		area.SetActive(false);
-		splatter.BitmapSplatterAreaSelectiveGO = area;
+		splatter.BitmapSplatterAreaSelectiveGO = Host.Prefab(area);
 
-		SpriteRenderer branch = Art.SpriteObject("SplatterBranch", splatter.transform, Vector3.zero, 0.3f, 0.1f);
-		branch.gameObject.SetActive(false);
-		splatter.splatterBranchPrefab = branch.gameObject;
+		SpriteRenderer branch = Art.SpriteObject("SplatterBranch", null, Vector3.zero, 0.3f, 0.1f);
+		splatter.splatterBranchPrefab = Host.Prefab(branch.gameObject);
 	}
 }

@@ -18,7 +18,8 @@ public static class Program {
 	public static int Main(string[] args) {
 		string file = null;
 		bool development = false;
-		string dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".wall-jump-game");
+		// The stand-in's default: a folder under the user's home.
+		string dataPath = Host.DataPath;
 		for (int i = 0; i < args.Length; i++) {
 			if (args[i] == "--development") {
 				development = true;
@@ -136,8 +137,9 @@ public static class Program {
 		if (scrollbar != null) {
 			text.AppendFormat(CultureInfo.InvariantCulture, ", value {0:0.00}", scrollbar.value);
 		}
+		// The texts on screen under it (not for the whole menu canvas).
 		List<string> texts = new List<string>();
-		foreach (Text label in go.GetComponentsInChildren<Text>(true)) {
+		foreach (Text label in ui != null ? new Text[0] : go.GetComponentsInChildren<Text>()) {
 			if (label.text.Length > 0) {
 				texts.Add("\"" + label.text + "\"");
 			}

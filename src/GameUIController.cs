@@ -903,7 +903,7 @@ public class GameUIController : StateKitLite<UIStates>
 	{
 		TotalCurrencyText.text = playerPrefsHelper.TotalCurrency.ToString ();
 		// The button label shows the configured retry price, for example "CONTINUE 5x".
-		UseCoinButton.GetComponentInChildren<Text> ().text = "CONTINUE " + playerPrefsHelper.PersistentConfiguration.CoinsToRetry.ToString () + "x";
+		UseCoinButton.GetComponentInChildren<Text> (true).text = "CONTINUE " + playerPrefsHelper.PersistentConfiguration.CoinsToRetry.ToString () + "x";
 
 		shouldSwitchToPlay = false;
 		updateRetryUseCoinButton ();

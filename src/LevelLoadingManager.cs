@@ -171,6 +171,10 @@ public class LevelLoadingManager : MonoBehaviour {
 			if (mainScene.IsValid()) {
 				SceneManager.SetActiveScene(mainScene);
 			}
+			// The level stops at once; its scene goes on a later frame.
+			foreach (GameObject root in loadedScene.GetRootGameObjects()) {
+				root.SetActive(false);
+			}
 			SceneManager.UnloadSceneAsync(loadedScene);
 		}
 		loadedScene = new Scene();
