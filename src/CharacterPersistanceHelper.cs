@@ -40,10 +40,10 @@ public class CharacterPersistenceHelper : MonoBehaviour {
 
 		instance = this;
 
-		// These are references, not copies; DeleteLocalConfiguration copies them before use.
+		// Copies, so a purchase before any save does not change the values a reset goes back to.
 		characterInfoObjectsInitialValues = new CharacterInfoSerialisable[Characters.Length];
 		for (int i = 0; i < Characters.Length; i++) {
-			characterInfoObjectsInitialValues[i] = Characters[i].CharacterInfoSerialisable;
+			characterInfoObjectsInitialValues[i] = new CharacterInfoSerialisable(Characters[i].CharacterInfoSerialisable);
 		}
 
 		loadLocalConfiguration();

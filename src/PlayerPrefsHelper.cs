@@ -205,6 +205,7 @@ public class PlayerPrefsHelper : MonoBehaviour {
 
             if (loadedWorld != null) {
                 savedWorld.UnlockedImpossibleLevels = loadedWorld.UnlockedImpossibleLevels;
+                savedWorld.UnlockedStars = loadedWorld.UnlockedStars;
             }
 
             for (int levelIndex = 0; levelIndex < savedLevelsConfiguration.GameWorlds[worldIndex].WorldLevels.Length; levelIndex++) {

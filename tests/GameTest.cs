@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using StandIn;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -17,6 +18,15 @@ public abstract class GameTest : IDisposable {
 
 	protected GameTest() {
 		Host.Reset();
+		forgetPrefsStatics();
+	}
+
+	/// <summary>
+	/// PlayerPrefsHelper keeps what it read from the prefs in statics, which outlive Host.Reset; a new
+	/// process reads them again.
+	/// </summary>
+	static void forgetPrefsStatics() {
+		typeof(PlayerPrefsHelper).GetField("didInit", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 	}
 
 	/// <summary>
@@ -34,9 +44,17 @@ public abstract class GameTest : IDisposable {
 	/// Quits (the saves are written) and starts the game again over the same data folder.
 	/// </summary>
 	protected void Restart() {
+		Relaunch();
+		Boot();
+	}
+
+	/// <summary>
+	/// Quits, and leaves a new process over the same data folder that has not booted yet.
+	/// </summary>
+	protected void Relaunch() {
 		Host.Quit();
 		Host.Reset();
-		Boot();
+		forgetPrefsStatics();
 	}
 
 	/// <summary>

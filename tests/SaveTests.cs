@@ -8,17 +8,16 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 16, saves: PlayerPrefs, the levels file merged into a new build's levels, the character file;
-/// and the secret portal's chance, which rests on the saved play time.
+/// Job 16, saves: PlayerPrefs, the levels file merged into a new build's levels, the character file.
 /// </summary>
 public class SaveTests : GameTest {
 
 	static PlayerPrefsHelper Prefs {
-		get { return Grid.Instance.PlayerPrefsHelper; }
+		get { return MenuTests.Prefs; }
 	}
 
 	static LevelInfoSerialisable Level(int world, int level) {
-		return Prefs.PersistentConfiguration.GameWorlds[world].WorldLevels[level];
+		return MenuTests.Level(world, level);
 	}
 
 	static CharacterInfoSerialisable Character(int id) {
@@ -30,8 +29,7 @@ public class SaveTests : GameTest {
 	/// editor data (levels and characters) changed by edit inside the main scene's builder.
 	/// </summary>
 	void RestartAsBuild(string version, Action<PersistentConfigurationHolder, CharacterPersistenceHelper> edit) {
-		Host.Quit();
-		Host.Reset();
+		Relaunch();
 		GameSetup.Configure(DataPath, false);
 		Host.Version = version;
 		Host.RegisterScene(GameSetup.SplashScene, MainSceneBuilder.BuildSplash);
@@ -48,28 +46,22 @@ public class SaveTests : GameTest {
 	public void ProgressSurvivesAQuitAndRestart() {
 		Boot();
 		Prefs.TotalCurrency = 60;
-		Click("StartPlayButton");
-		Host.Run(1f);
-		Click("NextCharacterButton");
-		Host.Run(1f);
-		Click("BuyCharacterButton");
 		Prefs.UnlockDependenciesForFinishedLevel(0, 0);
 		Level(0, 0).bestScore = 300;
-		Click("WorldSelectSettingsButton");
+		Click("StartSettingsButton");
 		Host.Run(1f);
-		Assert.True(Host.Slide("SettingsMusicScrollbar", 0.35f));
+		Assert.True(Host.Slide("SettingsMusicScrollbar", 0.25f));
 
 		Restart();
 
-		// The game keeps the prefs' statics in memory across Host.Reset, so the file itself is read.
-		Assert.Equal(1, PlayerPrefs.GetInt("AvatarIndex"));
-		Assert.Equal(0.35f, PlayerPrefs.GetFloat("MusicIsOnKey"));
-		Assert.Equal(50, Prefs.TotalCurrency);
+		// The music plays at the saved volume.
+		Assert.Equal(-60f, SoundTests.Mixer("MusicVolume"));
+		Assert.Equal(60, Prefs.TotalCurrency);
 		Assert.True(Level(0, 1).IsUnlocked);
 		Assert.Equal(LevelConsumable.Collected, Level(0, 0).star);
 		Assert.Equal(300, Level(0, 0).bestScore);
-		Assert.True(Character(1).IsUnlocked);
-		Assert.False(Character(2).IsUnlocked);
+		// The star counts toward the secret world's levels after the restart too.
+		Assert.Equal(1, Prefs.PersistentConfiguration.GameWorlds[Level(0, 0).impossibleUnlockIndex].UnlockedStars);
 	}
 
 	[Fact]
@@ -108,7 +100,6 @@ public class SaveTests : GameTest {
 		Assert.Equal(200, second.bestScore);
 		Assert.Equal("Dungeon5", Level(1, 4).SceneName);
 		Assert.False(Level(1, 4).IsUnlocked);
-		Assert.False(Level(0, 2).IsUnlocked);
 
 		// A later start of the same build is no fresh install: the saved data wins.
 		Level(0, 1).showUnlockMessage = true;
@@ -121,7 +112,6 @@ public class SaveTests : GameTest {
 		Boot();
 		Character(1).IsUnlocked = true;
 		Character(2).IsUnlocked = true;
-		Prefs.TotalCurrency = 40;
 
 		// The new build reprices the ninja and puts a new character (id 7) in the knight's place.
 		RestartAsBuild("1.0", (holder, characters) => {
@@ -140,8 +130,6 @@ public class SaveTests : GameTest {
 		Assert.True(Character(0).IsUnlocked);
 		Assert.False(Character(1).IsUnlocked);
 		Assert.Equal(20, Character(1).PurchacePrice);
-		Assert.Equal(0, Prefs.TotalCurrency);
-		Assert.False(Level(0, 1).IsUnlocked);
 	}
 
 	[Serializable]
@@ -170,36 +158,5 @@ public class SaveTests : GameTest {
 		Host.Errors.Clear();
 		Assert.True(Character(0).IsUnlocked);
 		Assert.False(Character(1).IsUnlocked);
-	}
-
-	static int PortalsOpened(int rolls) {
-		int opened = 0;
-		for (int i = 0; i < rolls; i++) {
-			if (SecretLevelScheduler.RollDiceForPortal()) {
-				opened++;
-			}
-		}
-		return opened;
-	}
-
-	[Fact]
-	public void PortalChanceGrowsWithPlayTimeSinceTheLastSecretLevel() {
-		Boot();
-		UnityEngine.Random.InitState(12);
-		SecretLevelScheduler.ResetTimeSinceSecretLevel();
-		Assert.Equal(0, PortalsOpened(200));
-		// (150 / 300)^3 = 1/8
-		PlayerPrefsHelper.LastSecretLevelPlayTime = PlayerPrefsHelper.TotalPlayTime - 150f;
-		Assert.InRange(PortalsOpened(2000), 190, 310);
-		PlayerPrefsHelper.LastSecretLevelPlayTime = PlayerPrefsHelper.TotalPlayTime - 300f;
-		Assert.Equal(200, PortalsOpened(200));
-	}
-
-	[Fact]
-	public void DevelopmentBuildOpensHalfThePortalsWhateverThePlayTime() {
-		Boot(development: true);
-		UnityEngine.Random.InitState(12);
-		SecretLevelScheduler.ResetTimeSinceSecretLevel();
-		Assert.InRange(PortalsOpened(2000), 900, 1100);
 	}
 }

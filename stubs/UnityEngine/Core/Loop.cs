@@ -237,7 +237,7 @@ namespace UnityEngine
             foreach (Behaviour b in s_PendingStarts.ToArray())
             {
                 if (b.m_Destroyed || b.m_Started) { s_PendingStarts.Remove(b); continue; }
-                if (!b.isActiveAndEnabled || !Live(b.gameObject)) continue;
+                if (!b.isActiveAndEnabled || !Live(b.gameObject) || DestroyPending(b)) continue;
                 s_PendingStarts.Remove(b);
                 b.m_Started = true;
                 Call(b, "Start");
@@ -245,6 +245,15 @@ namespace UnityEngine
         }
 
         // ---- destroy ----
+
+        // An object destroyed in its Awake goes at the end of the frame, before it would start.
+        static bool DestroyPending(Component c)
+        {
+            if (s_PendingDestroys.Contains(c)) return true;
+            for (Transform t = c.transform; t != null; t = t.parent)
+                if (s_PendingDestroys.Contains(t.gameObject)) return true;
+            return false;
+        }
 
         internal static void DestroyLater(Object obj, float t) { s_DelayedDestroys.Add(new KeyValuePair<Object, double>(obj, Time.s_Time + t)); }
 

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.WWW: downloads file:// and http(s):// URLs for real, in the background;
-// a coroutine that yields it resumes once it is done.
+// Stand-in for UnityEngine.WWW: downloads file:// and http(s):// URLs for real (a local file at once,
+// the web in the background); a coroutine that yields it resumes once it is done.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -18,7 +18,7 @@ namespace UnityEngine
         public WWW(string url)
         {
             this.url = url;
-            Task.Run(() => Download(url));
+            _ = Download(url);
         }
 
         async Task Download(string address)
