@@ -53,8 +53,8 @@ public static class MainSceneBuilder {
 		GameObject screenShake = new GameObject("ScreenShake");
 		screenShake.AddComponent<Shaker>();
 		screenShake.AddComponent<ShakerManager>();
-		GameObject camera = Art.Object("MainCamera", screenShake.transform, new Vector3(0, 0, -10));
-		camera.tag = "MainCamera";
+		// The menu's camera; while a level plays, the level's camera is the main one.
+		GameObject camera = Art.Object("MenuCamera", screenShake.transform, new Vector3(0, 0, -10));
 		Camera cam = camera.AddComponent<Camera>();
 		cam.orthographic = true;
 		cam.orthographicSize = 9.6f;
