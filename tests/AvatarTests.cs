@@ -40,24 +40,19 @@ public abstract class LevelTest : GameTest {
 	/// A touch, and the frames the avatar takes to act on it.
 	/// </summary>
 	protected static void Tap() {
-		T("tap");
 		Host.Tap();
 		Host.Step(3);
 	}
 
 	protected static void Place(float x, float y) {
-		Tr(); T("place " + x + "," + y);
 		Avatar.transform.position = new Vector3(x, y, 0f);
 	}
 
 	/// <summary>
 	/// Plays frames until the condition holds, for at most that long; whether it held.
 	/// </summary>
-	protected static void T(string m) { string f = Environment.GetEnvironmentVariable("AVATAR_TRACE"); if (f != null) System.IO.File.AppendAllText(f, m + "\n"); }
-	protected static void Tr() { if (Avatar != null) T(Time.frameCount + " " + Time.time.ToString("F2") + " " + State + " " + Position + " v " + Velocity + " ui " + UI.publicCurrentState + " d " + Avatar.NumberOfDeaths + " cp " + Avatar.useCheckpoints + Avatar.lastCheckpointPosition); }
 	protected static bool RunUntil(Func<bool> condition, float seconds) {
 		for (int frame = 0; frame < seconds * 60f; frame++) {
-			Tr();
 			if (condition()) {
 				return true;
 			}
@@ -189,6 +184,25 @@ public class AvatarTests : LevelTest {
 		Host.Run(0.2f);
 		Assert.Equal(1, Prefs.TotalShields);
 		Assert.False(Avatar.hasShield);
+
+		// One set to arm the shield at once puts it on the avatar instead.
+		AddScene(() => {
+			GameObject pickup = Art.Object("HeldShieldPickup", null, new Vector3(-2f, 9f, 0f));
+			pickup.tag = "Shield";
+			pickup.AddComponent<SpriteRenderer>().sprite = Art.Sprite("HeldShieldPickup", 0.6f, 0.6f);
+			CircleCollider2D collider = pickup.AddComponent<CircleCollider2D>();
+			collider.radius = 0.3f;
+			collider.isTrigger = true;
+			pickup.AddComponent<MoveObjectHelper>();
+			ShieldPickUpHelper helper = pickup.AddComponent<ShieldPickUpHelper>();
+			helper.EnableOnPickUp = true;
+			helper.pickupParticleSystem = Art.Particles("HeldShieldParticles", pickup.transform);
+			helper.sparkParticleSystem = Art.Particles("HeldShieldSparks", pickup.transform);
+		});
+		Place(-2f, 9f);
+		Host.Step(2);
+		Assert.True(Avatar.hasShield);
+		Assert.Equal(1, Prefs.TotalShields);
 
 		Place(1.5f, 0.6f);
 		Host.Step(2);

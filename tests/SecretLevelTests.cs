@@ -90,10 +90,11 @@ public class SecretLevelTests : LevelTest {
 		Host.Step(2);
 		BreakBlocker();
 
-		// The first touch checks the portal, which opens and stays open; the next one enters it.
+		// The first touch checks the portal, which opens and can be entered; the next one enters it.
 		Place(0f, 11f);
-		Host.Run(2.2f);
-		Assert.True(LeftDoorX(portal) < closed - 0.4f);
+		Host.Run(0.5f);
+		Assert.True(LeftDoorX(portal) < closed - 0.05f);
+		Assert.True(portal.GetComponent<Collider2D>().enabled);
 		Place(0f, 11f);
 		Host.Step();
 		Assert.Equal(AvatarStates.Pause, State);

@@ -94,14 +94,20 @@ namespace DG.Tweening
 		bool Safe(Action action)
 		{
 			try { action(); return true; }
-			catch (Exception e) { Debug.LogException(e); KillNow(); return false; }
+			catch (Exception e) { SafeModeCaught(e); KillNow(); return false; }
 		}
 
 		internal static void Call(TweenCallback callback)
 		{
 			if (callback == null) return;
 			try { callback(); }
-			catch (Exception e) { Debug.LogException(e); }
+			catch (Exception e) { SafeModeCaught(e); }
+		}
+
+		// As DOTween's safe mode does, an error inside a tween is caught and logged as a warning.
+		static void SafeModeCaught(Exception e)
+		{
+			Debug.LogWarning("DOTween safe mode caught an error inside a tween: " + e);
 		}
 
 		internal virtual void KillNow()
