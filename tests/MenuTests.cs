@@ -93,6 +93,27 @@ public class MenuTests : GameTest {
 	}
 
 	[Fact]
+	public void TitleLandingShakesTheSettingsShopAndPlayButtons() {
+		GameSetup.Configure(DataPath, false);
+		GameSetup.RegisterScenes();
+		Host.Boot();
+		for (int i = 0; i < 600 && (Find<Grid>() == null || !UI.CharacterSquashedGO.activeSelf); i++) {
+			Host.Step();
+		}
+		RectTransform[] buttons = { UI.SettingsButton.GetComponent<RectTransform>(), UI.ShopButton.GetComponent<RectTransform>(), UI.PlayButton.GetComponent<RectTransform>() };
+		Vector2[] rest = System.Array.ConvertAll(buttons, b => b.anchoredPosition);
+
+		Host.Run(0.3f);
+		for (int i = 0; i < buttons.Length; i++) {
+			Assert.NotEqual(rest[i], buttons[i].anchoredPosition);
+		}
+		Host.Run(1f);
+		for (int i = 0; i < buttons.Length; i++) {
+			Assert.Equal(rest[i], buttons[i].anchoredPosition);
+		}
+	}
+
+	[Fact]
 	public void PlayBeforeTheIntroEndsSkipsItToItsEnd() {
 		GameSetup.Configure(DataPath, false);
 		GameSetup.RegisterScenes();
