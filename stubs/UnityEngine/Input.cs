@@ -18,7 +18,6 @@ namespace UnityEngine
         static int queuedTaps, nextFingerId;
         static bool touching;
         static Touch touch;
-        static Vector3 lastMousePosition;
 
         static Input()
         {
@@ -27,7 +26,6 @@ namespace UnityEngine
                 queuedTaps = nextFingerId = 0;
                 touching = false;
                 touch = default(Touch);
-                lastMousePosition = Vector3.zero;
             };
         }
 
@@ -51,7 +49,6 @@ namespace UnityEngine
                     phase = TouchPhase.Began,
                     tapCount = 1
                 };
-                lastMousePosition = new Vector3(touch.position.x, touch.position.y, 0f);
             }
             else
             {
@@ -67,23 +64,13 @@ namespace UnityEngine
             return touch;
         }
 
-        public static Vector3 mousePosition { get { return lastMousePosition; } }
 
-        public static bool anyKeyDown { get { return GetMouseButtonDown(0); } }
 
         public static bool GetMouseButtonDown(int button)
         {
             return button == 0 && touching && touch.phase == TouchPhase.Began;
         }
 
-        public static bool GetMouseButton(int button)
-        {
-            return GetMouseButtonDown(button);
-        }
 
-        public static bool GetMouseButtonUp(int button)
-        {
-            return button == 0 && touching && touch.phase == TouchPhase.Ended;
-        }
     }
 }

@@ -9,7 +9,6 @@ namespace UnityEngine
     public static class Physics2D
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = ~0;
         const float Skin = 0.01f;   // solid colliders this close count as touching
 
         public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
@@ -21,7 +20,7 @@ namespace UnityEngine
             public Collider2D a, b;
             public Rigidbody2D ra, rb;
             public bool trigger;
-            public Vector2 point, normal, va, vb;
+            public Vector2 point, normal;
         }
 
         static Dictionary<long, Touch> s_Touching = new Dictionary<long, Touch>();
@@ -54,7 +53,6 @@ namespace UnityEngine
             var cols = new List<Collider2D>();
             var bodies = new List<Rigidbody2D>();
             var shapes = new List<Shape2D>();
-            var vels = new List<Vector2>();
             foreach (Collider2D c in Object.FindObjectsOfType<Collider2D>())
             {
                 if (c == null || !c.enabled) continue;
@@ -62,7 +60,6 @@ namespace UnityEngine
                 cols.Add(c);
                 bodies.Add(rb);
                 shapes.Add(c.WorldShape());
-                vels.Add(rb != null ? rb.velocity : Vector2.zero);
             }
             int n = cols.Count;
 
@@ -102,7 +99,7 @@ namespace UnityEngine
                     now[Key(cols[i], cols[j])] = new Touch
                     {
                         a = cols[i], b = cols[j], ra = bi, rb = bj, trigger = trigger,
-                        point = point, normal = normal, va = vels[i], vb = vels[j]
+                        point = point, normal = normal
                     };
                 }
 
@@ -139,18 +136,18 @@ namespace UnityEngine
         static void Deliver(Touch t, string phase, bool current)
         {
             string message = (t.trigger ? "OnTrigger" : "OnCollision") + phase + "2D";
-            Send(t, message, current, t.a, t.ra, t.b, t.rb, t.normal, t.vb - t.va);
-            Send(t, message, current, t.b, t.rb, t.a, t.ra, -t.normal, t.va - t.vb);
+            Send(t, message, current, t.a, t.ra, t.b, t.rb, t.normal);
+            Send(t, message, current, t.b, t.rb, t.a, t.ra, -t.normal);
         }
 
-        static void Send(Touch t, string message, bool current, Collider2D self, Rigidbody2D selfBody, Collider2D other, Rigidbody2D otherBody, Vector2 normal, Vector2 relative)
+        static void Send(Touch t, string message, bool current, Collider2D self, Rigidbody2D selfBody, Collider2D other, Rigidbody2D otherBody, Vector2 normal)
         {
             if (self == null) return;
             object arg = other;
             if (!t.trigger)
                 arg = new Collision2D
                 {
-                    m_Collider = other, m_OtherCollider = self, m_Rigidbody = otherBody, m_RelativeVelocity = relative,
+                    m_Collider = other, m_Rigidbody = otherBody,
                     m_Contacts = current ? new[] { new ContactPoint2D { m_Point = t.point, m_Normal = normal } } : new ContactPoint2D[0]
                 };
             GameObject go = self.gameObject;

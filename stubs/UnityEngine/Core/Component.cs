@@ -57,13 +57,10 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) { Loop.StopCoroutines(this, c => c == routine); }
         public void StopCoroutine(IEnumerator routine) { Loop.StopCoroutines(this, c => c.Routine == routine); }
         public void StopCoroutine(string methodName) { Loop.StopCoroutines(this, c => c.MethodName == methodName); }
-        public void StopAllCoroutines() { Loop.StopCoroutines(this, c => true); }
 
-        public void Invoke(string methodName, float time) { Loop.AddInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Loop.AddInvoke(this, methodName, time, repeatRate); }
+        public void Invoke(string methodName, float time) { Loop.AddInvoke(this, methodName, time); }
         public void CancelInvoke() { Loop.s_Invokes.RemoveAll(i => i.Owner == this); }
         public void CancelInvoke(string methodName) { Loop.s_Invokes.RemoveAll(i => i.Owner == this && i.Method == methodName); }
-        public bool IsInvoking(string methodName) { return Loop.s_Invokes.Exists(i => i.Owner == this && i.Method == methodName); }
 
         public static void print(object message) { Debug.Log(message); }
     }

@@ -17,19 +17,17 @@ namespace UnityEngine
 
         public static float time { get { return (float)(s_InFixedStep ? s_FixedTime : s_Time); } }
         public static float deltaTime { get { return s_InFixedStep ? fixedDeltaTime : s_DeltaTime; } }
-        public static float fixedTime { get { return (float)s_FixedTime; } }
         public static float fixedDeltaTime { get; set; } = 1f / 60f;
         public static float timeScale { get; set; } = 1f;
         public static float unscaledTime { get { return (float)s_UnscaledTime; } }
         public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
-        public static float realtimeSinceStartup { get { return (float)s_UnscaledTime; } }
         public static float timeSinceLevelLoad { get { return (float)(s_Time - s_LevelLoadTime); } }
         public static int frameCount { get; internal set; }
     }
 
     internal static class Loop
     {
-        internal class Timer { public MonoBehaviour Owner; public string Method; public double Due; public float Repeat; }
+        internal class Timer { public MonoBehaviour Owner; public string Method; public double Due; }
 
         internal const float FrameTime = 1f / 60f;
         internal static readonly List<GameObject> s_All = new List<GameObject>();
@@ -292,9 +290,9 @@ namespace UnityEngine
 
         // ---- invoke ----
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float time)
         {
-            s_Invokes.Add(new Timer { Owner = owner, Method = method, Due = Time.s_Time + time, Repeat = repeat });
+            s_Invokes.Add(new Timer { Owner = owner, Method = method, Due = Time.s_Time + time });
         }
 
         static void RunInvokes()
@@ -303,8 +301,7 @@ namespace UnityEngine
             {
                 if (t.Owner == null) { s_Invokes.Remove(t); continue; }
                 if (t.Due > Time.s_Time + 1e-6 || !s_Invokes.Contains(t)) continue;
-                if (t.Repeat > 0f) t.Due += t.Repeat;
-                else s_Invokes.Remove(t);
+                s_Invokes.Remove(t);
                 try { CallByName(t.Owner, t.Method, null); }
                 catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
                 catch (Exception e) { Debug.LogException(e); }

@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
         internal Action Work;
     }
 }
@@ -28,7 +27,6 @@ namespace UnityEngine.SceneManagement
         public int buildIndex { get { return m_Data == null ? -1 : m_Data.BuildIndex; } }
         public bool isLoaded { get { return m_Data != null && m_Data.Loaded; } }
         public bool IsValid() { return m_Data != null; }
-        public int rootCount { get { return GetRootGameObjects().Length; } }
         public GameObject[] GetRootGameObjects()
         {
             SceneManager.SceneData data = m_Data;

@@ -34,16 +34,6 @@ namespace UnityEngine
 		public int length => m_Keys.Length;
 		public Keyframe this[int index] => m_Keys[index];
 
-		public int AddKey(Keyframe key)
-		{
-			if (Array.Exists(m_Keys, k => k.time == key.time)) return -1;
-			int i = 0;
-			while (i < m_Keys.Length && m_Keys[i].time < key.time) i++;
-			var list = new System.Collections.Generic.List<Keyframe>(m_Keys);
-			list.Insert(i, key);
-			m_Keys = list.ToArray();
-			return i;
-		}
 
 		// Clamped before the first and after the last key.
 		public float Evaluate(float time)
@@ -70,9 +60,6 @@ namespace UnityEngine
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, t), new Keyframe(timeEnd, valueEnd, t, 0f));
 		}
 
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
-			new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
 
-		public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => Linear(timeStart, value, timeEnd, value);
 	}
 }

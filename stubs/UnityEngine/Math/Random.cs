@@ -20,13 +20,5 @@ namespace UnityEngine
 			: minInclusive > maxExclusive ? minInclusive - rng.Next(minInclusive - maxExclusive)
 			: minInclusive;
 
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				double r = Math.Sqrt(rng.NextDouble()), t = rng.NextDouble() * 2 * Math.PI;
-				return new Vector2((float)(r * Math.Cos(t)), (float)(r * Math.Sin(t)));
-			}
-		}
 	}
 }

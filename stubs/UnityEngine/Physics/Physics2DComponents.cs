@@ -171,18 +171,15 @@ namespace UnityEngine
 
     public class Collision2D
     {
-        internal Collider2D m_Collider, m_OtherCollider;
+        internal Collider2D m_Collider;
         internal Rigidbody2D m_Rigidbody;
         internal ContactPoint2D[] m_Contacts;
-        internal Vector2 m_RelativeVelocity;
 
         public Collider2D collider { get { return m_Collider; } }
-        public Collider2D otherCollider { get { return m_OtherCollider; } }
         public Rigidbody2D rigidbody { get { return m_Rigidbody; } }
         public GameObject gameObject { get { return m_Rigidbody != null ? m_Rigidbody.gameObject : m_Collider.gameObject; } }
         public Transform transform { get { return gameObject.transform; } }
         public ContactPoint2D[] contacts { get { return m_Contacts; } }
-        public Vector2 relativeVelocity { get { return m_RelativeVelocity; } }
     }
 
     public struct RaycastHit2D

@@ -9,7 +9,6 @@ namespace UnityEngine
         internal int hash;
         internal float time;
 
-        public int fullPathHash { get { return hash; } }
         public int shortNameHash { get { return hash; } }
         public float normalizedTime { get { return time; } }
         public float length { get { return 1f; } }

@@ -39,13 +39,5 @@ namespace UnityEngine
                 + t.forward * position.z;
         }
 
-        public Vector3 WorldToViewportPoint(Vector3 position)
-        {
-            Transform t = transform;
-            Vector3 d = position - t.position;
-            float z = Vector3.Dot(d, t.forward);
-            Vector2 h = HalfView(z);
-            return new Vector3(Vector3.Dot(d, t.right) / h.x * 0.5f + 0.5f, Vector3.Dot(d, t.up) / h.y * 0.5f + 0.5f, z);
-        }
     }
 }

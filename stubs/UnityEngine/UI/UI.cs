@@ -86,6 +86,5 @@ namespace UnityEngine.UI
 
         // 0..1 along the content: left/bottom edge to right/top edge in view.
         public float horizontalNormalizedPosition { get; set; }
-        public float verticalNormalizedPosition { get; set; }
     }
 }
