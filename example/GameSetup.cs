@@ -23,14 +23,19 @@ public static class GameSetup {
 	public static readonly string[] SecretLevels = { "Secret1", "Secret2", "Secret3", "Secret4", "Secret5", "Secret6", "Secret7", "Secret8" };
 
 	/// <summary>
-	/// The ad conditions the AdController downloads at start (the keys are the ones it parses).
+	/// The ad conditions the AdController downloads at start (example/adconditions.json, the keys are
+	/// the ones it parses); the same text is its bundled fallback.
 	/// </summary>
-	public const string AdConditionsJson = "{\"playsBeforeFirstAd\": 5, \"playsBetweenAds\": 5, \"coinsForIncetivisedAd\": 10, \"coinsToRetry\": 5}";
 	public const string AdConditionsFileName = "adconditions.json";
+
+	public static string AdConditionsJson {
+		get { return File.ReadAllText(Path.Combine(AppContext.BaseDirectory, AdConditionsFileName)); }
+	}
 
 	/// <summary>
 	/// The project settings: layers, physics queries, version, portrait screen, where the saves go and
-	/// whether this is a development build. Also puts the ad conditions file where its URL points.
+	/// whether this is a development build. Also puts a copy of the ad conditions file where its URL
+	/// points, in the data folder.
 	/// </summary>
 	public static void Configure(string dataPath, bool development) {
 		Host.Layers[8] = "Avatar";
