@@ -62,7 +62,7 @@ public class AdTests : GameTest {
 		AdController ads = Grid.Instance.AdController;
 		Assert.Equal(5, ads.PlaysBeforeAd);
 		// Starting a level counts as a play.
-		MenuTests.StartLevel("Forest_Level1");
+		StartLevel("Forest_Level1");
 		Assert.Equal(4, ads.PlaysBeforeAd);
 		UI.TryToShowAdd();
 		UI.TryToShowAdd();
@@ -129,7 +129,7 @@ public class AdTests : GameTest {
 		TextWriter standardOutput = Console.Out;
 		Console.SetOut(console);
 		try {
-			MenuTests.StartLevel("Forest_Level2");
+			StartLevel("Forest_Level2");
 			// Across to the right wall, and back from it to the exit.
 			Host.Tap();
 			Host.Run(0.5f);

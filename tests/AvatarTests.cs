@@ -29,13 +29,6 @@ public abstract class LevelTest : GameTest {
 		get { return Avatar.GetComponent<Rigidbody2D>().velocity; }
 	}
 
-	protected static void StartLevel() {
-		Click("StartPlayButton");
-		Host.Run(1f);
-		Click("Forest_Level1");
-		Host.Run(2f);
-	}
-
 	/// <summary>
 	/// A touch, and the frames the avatar takes to act on it.
 	/// </summary>

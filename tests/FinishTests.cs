@@ -61,7 +61,7 @@ public class FinishTests : GameTest {
 	[Fact]
 	public void RetryContinuesFromTheCheckpointForCoinsOnlyWhenThePlayerHasThem() {
 		Boot();
-		MenuTests.StartLevel("Forest_Level1");
+		StartLevel("Forest_Level1");
 		DieAfterTheCheckpoint();
 		Assert.True(UI.RetryView.activeSelf);
 		Assert.Equal("CONTINUE 5x", MenuTests.Label("UseCoinButtonLabel"));
@@ -98,7 +98,7 @@ public class FinishTests : GameTest {
 	[Fact]
 	public void RetryRestartsTheLevelFromItsStartOrLeavesForTheMenu() {
 		Boot();
-		MenuTests.StartLevel("Forest_Level1");
+		StartLevel("Forest_Level1");
 		DieAfterTheCheckpoint();
 		Click("RetryButton");
 		Host.Run(0.6f);
@@ -124,7 +124,7 @@ public class FinishTests : GameTest {
 		Prefs.UnlockDependenciesForFinishedLevel(0, 0);
 		Prefs.TotalScore = 1000;
 		MenuTests.Level(0, 1).bestScore = 90;
-		MenuTests.StartLevel("Forest_Level2");
+		StartLevel("Forest_Level2");
 
 		// 1 coin x 10 + level 2 x 50 = 110: 20 better than the best, so the total gains 20.
 		FinishLevel(true);
@@ -153,7 +153,7 @@ public class FinishTests : GameTest {
 	[Fact]
 	public void FinishUnlocksTheNextLevelWhichNextLoadsAndMenuShowsOpen() {
 		Boot();
-		MenuTests.StartLevel("Forest_Level1");
+		StartLevel("Forest_Level1");
 		FinishLevel(false);
 		Assert.True(UI.FinishView.activeSelf);
 		Click("NextButton");
@@ -180,7 +180,7 @@ public class FinishTests : GameTest {
 		Boot();
 		MenuTests.Level(0, 3).IsUnlocked = true;
 		MenuTests.Level(1, 3).IsUnlocked = true;
-		MenuTests.StartLevel("Forest_Level4");
+		StartLevel("Forest_Level4");
 		FinishLevel(false);
 		Click("NextButton");
 		Host.Run(1.5f);

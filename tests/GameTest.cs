@@ -77,6 +77,16 @@ public abstract class GameTest : IDisposable {
 		Host.Step();
 	}
 
+	/// <summary>
+	/// From the start screen, opens a level of world select as the player does, until it plays.
+	/// </summary>
+	protected static void StartLevel(string button = "Forest_Level1") {
+		Click("StartPlayButton");
+		Host.Run(1f);
+		Click(button);
+		Host.Run(2f);
+	}
+
 	protected static GameUIController UI {
 		get { return Grid.Instance.GameUIController; }
 	}

@@ -36,13 +36,6 @@ public class MenuTests : GameTest {
 		return Get<Button>(name).interactable;
 	}
 
-	internal static void StartLevel(string button) {
-		Click("StartPlayButton");
-		Host.Run(1f);
-		Click(button);
-		Host.Run(2f);
-	}
-
 	static float Mixer(string parameter) {
 		float value;
 		Grid.Instance.SoundController.MasterAudioMixer.GetFloat(parameter, out value);

@@ -19,10 +19,7 @@ public class PropsTests : GameTest {
 	// (-3, 3.5); a tap jumps it along an arc through (-0.85, 4.7), (0.4, 5.15) and (1.5, 5.3).
 	void startLevel(Action props) {
 		Boot();
-		Click("StartPlayButton");
-		Host.Run(1f);
-		Click("Forest_Level1");
-		Host.Run(1f);
+		StartLevel();
 		Assert.Equal(UIStates.Play, UI.publicCurrentState);
 		AddScene(props);
 	}
