@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 /// <summary>
@@ -76,14 +77,8 @@ public static class MenuUI {
 		ui.AdCountdownLabelWS = Art.Text("AdCountdownLabelWS", t, "", 0, 35);
 
 		// Worlds: a scroll view with a panel of level buttons for each world and the secret panel.
-		RectTransform worldScroll = Art.Rect("WorldScrollView", t, 0, 200, 1080, 900);
-		ScrollRect worldScrollRect = worldScroll.gameObject.AddComponent<ScrollRect>();
-		worldScrollRect.content = Art.Rect("WorldContent", worldScroll, 0, 0, 3240, 900);
-		ScrollRectSnapHelper worldSnap = worldScroll.gameObject.AddComponent<ScrollRectSnapHelper>();
-		worldSnap.NumberOfScreens = 3;
-		worldSnap.OnDragEnded = new OnDragEnded();
-		worldSnap.OnDragEnded.AddListener(ui.OnLeveSelectPanelDragEnded);
-		ui.WorldScrollRect = worldSnap;
+		ui.WorldScrollRect = snapScrollView("World", t, 200, 900, ui.OnLeveSelectPanelDragEnded);
+		ScrollRect worldScrollRect = ui.WorldScrollRect.GetComponent<ScrollRect>();
 
 		Transform forestPanel = levelPanel("ForestPanel", "Forest", worldScrollRect.content, -1080, GameSetup.ForestLevels.Length);
 		Transform dungeonPanel = levelPanel("DungeonPanel", "Dungeon", worldScrollRect.content, 0, GameSetup.DungeonLevels.Length);
@@ -93,14 +88,8 @@ public static class MenuUI {
 		ui.NextWorldBtn = Art.Button("NextWorldButton", t, () => ui.WorldSelect_OnWorldPrevNextClick(1), ">", 480, 200).gameObject;
 
 		// Characters: a scroll view with a button for each character.
-		RectTransform playerScroll = Art.Rect("CharacterScrollView", t, 0, -500, 1080, 400);
-		ScrollRect playerScrollRect = playerScroll.gameObject.AddComponent<ScrollRect>();
-		playerScrollRect.content = Art.Rect("CharacterContent", playerScroll, 0, 0, 3240, 400);
-		ScrollRectSnapHelper playerSnap = playerScroll.gameObject.AddComponent<ScrollRectSnapHelper>();
-		playerSnap.NumberOfScreens = 3;
-		playerSnap.OnDragEnded = new OnDragEnded();
-		playerSnap.OnDragEnded.AddListener(ui.OnPlayerSelectPanelDragEnded);
-		ui.PlayerScrollRect = playerSnap;
+		ui.PlayerScrollRect = snapScrollView("Character", t, -500, 400, ui.OnPlayerSelectPanelDragEnded);
+		ScrollRect playerScrollRect = ui.PlayerScrollRect.GetComponent<ScrollRect>();
 
 		characters.Characters = new[] {
 			character(ui, playerScrollRect.content, "Blob", 0, true, 0, -1080),
@@ -172,6 +161,19 @@ public static class MenuUI {
 		info.CharacterInfoSerialisable = new CharacterInfoSerialisable { Name = name, Id = id, IsUnlocked = unlocked, PurchacePrice = price };
 		info.CharacterAvatarAnimation = Art.Controller(name + "Avatar");
 		return info;
+	}
+
+	/// <summary>
+	/// A scroll view of three screens that snaps to one and tells the listener which.
+	/// </summary>
+	static ScrollRectSnapHelper snapScrollView(string name, Transform parent, float y, float height, UnityAction<int> onDragEnded) {
+		RectTransform view = Art.Rect(name + "ScrollView", parent, 0, y, 1080, height);
+		view.gameObject.AddComponent<ScrollRect>().content = Art.Rect(name + "Content", view, 0, 0, 3240, height);
+		ScrollRectSnapHelper snap = view.gameObject.AddComponent<ScrollRectSnapHelper>();
+		snap.NumberOfScreens = 3;
+		snap.OnDragEnded = new OnDragEnded();
+		snap.OnDragEnded.AddListener(onDragEnded);
+		return snap;
 	}
 
 	static WorldInfo world(string name, string[] scenes, int impossibleUnlockIndex, Transform panel, Color textColor) {
