@@ -10,7 +10,8 @@ using UnityEngine;
 /// right floor; it runs left over the checkpoint and the coin and falls into the spike pit. A tap
 /// while it slides down the right wall jumps it back left over the pit onto the 45-degree wall in
 /// the left corner, which it slides down onto the exit. Higher up: the shield, the secret portal
-/// behind its breakable blocker, and the ceiling.
+/// behind its breakable blocker, and the ceiling. The level's markers (y -3 and 21) are further apart
+/// than the view is high, so the camera follows the avatar between them.
 /// </summary>
 public static class LevelScenes {
 
@@ -21,8 +22,8 @@ public static class LevelScenes {
 	public static void BuildLevel(string secretLevel) {
 		Transform level = new GameObject("Level").transform;
 
-		Art.Block("LeftWall", level, new Vector2(-5f, 5f), new Vector2(1f, 20f));
-		Art.Block("RightWall", level, new Vector2(5f, 5f), new Vector2(1f, 20f));
+		Art.Block("LeftWall", level, new Vector2(-5f, 8f), new Vector2(1f, 26f));
+		Art.Block("RightWall", level, new Vector2(5f, 8f), new Vector2(1f, 26f));
 		Art.Block("Ceiling", level, new Vector2(0f, 14.5f), new Vector2(9f, 1f));
 		Art.Block("FloorRight", level, new Vector2(2.5f, -0.5f), new Vector2(4f, 1f));
 		Art.Block("PitFloor", level, new Vector2(-0.5f, -3f), new Vector2(2f, 1f));
@@ -45,7 +46,7 @@ public static class LevelScenes {
 		StartElementController startElement = start.AddComponent<StartElementController>();
 		GameObject player = buildPlayer(StartPosition, startElement, -1);
 
-		buildYOffsetCamera(player, new Vector3(0f, 5f, -10f), -3f, 15f);
+		buildYOffsetCamera(player, new Vector3(0f, 5f, -10f), -3f, 21f);
 	}
 
 	/// <summary>

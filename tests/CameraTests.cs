@@ -137,7 +137,8 @@ public class CameraTests : GameTest {
 			inertia.yOffsetToYMotionUpCurve = AnimationCurve.Linear(-1f, 0f, 1f, 0f);
 			inertia.yOffsetToYMotionDownCurve = AnimationCurve.Linear(-1f, 0f, 1f, 0f);
 			resort = camera("Resort", null, new Vector3(0, 2, -10));
-			Art.Object("Spring", resort.transform, resort.transform.position).AddComponent<SpringJoint2D>();
+			resort.AddComponent<Rigidbody2D>().gravityScale = 0f;
+			resort.AddComponent<SpringJoint2D>();
 			target = new GameObject("FlowTarget");
 			target.AddComponent<Rigidbody2D>().isKinematic = true;
 			resort.AddComponent<CameraControllerResort>().flow_target = target;
@@ -152,6 +153,8 @@ public class CameraTests : GameTest {
 		Assert.Equal(7f, delayed.transform.position.y, 0.1f);
 		Assert.True(inertial.transform.position.y > 1f, "the inertial camera moves up after the avatar");
 		near(new Vector3(0, 6.995f, -10), target.transform.position);
+		// The resort camera's spring has pulled it onto the target.
+		near(target.transform.position, resort.transform.position, 0.05f);
 
 		// A touch holds the delayed camera again for its delay.
 		player.GetComponent<AvatarController>().lastTouchTime = Time.timeSinceLevelLoad;

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's 2D physics (Physics2D: gravity, queries, and the fixed step that moves
 // bodies, pushes them out of solid colliders and sends the collision/trigger messages): a plain
-// working replacement, not a full physics engine (no bounce, friction or joints).
+// working replacement, not a full physics engine (no bounce or friction; of the joints only the spring).
 using System;
 using System.Collections.Generic;
 
@@ -47,6 +47,8 @@ namespace UnityEngine
 
         internal static void Step(float dt)
         {
+            foreach (SpringJoint2D joint in Object.FindObjectsOfType<SpringJoint2D>())
+                if (joint != null) joint.Pull(dt);
             foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>())
                 if (body != null) body.Integrate(dt);
 

@@ -199,7 +199,7 @@ namespace UnityEngine
         public static implicit operator bool(RaycastHit2D hit) { return hit.m_Collider != null; }
     }
 
-    // Joints are kept as components with their settings; they are not simulated.
+    // Joints are kept as components with their settings; only the spring is simulated.
     public class Joint2D : Behaviour
     {
         public Rigidbody2D connectedBody { get; set; }
@@ -216,6 +216,19 @@ namespace UnityEngine
     public class SpringJoint2D : AnchoredJoint2D
     {
         public float distance { get; set; } = 1f;
+
+        // Pulls the dynamic Rigidbody2D of this GameObject toward the connected body's anchor until
+        // they are distance apart, as a critically damped spring at Unity's default 1 Hz.
+        internal void Pull(float dt)
+        {
+            Rigidbody2D body = GetComponent<Rigidbody2D>();
+            if (!enabled || connectedBody == null || body == null || body.isKinematic) return;
+            const float omega = 2f * Mathf.PI;
+            Vector2 offset = (Vector2)connectedBody.transform.TransformPoint(connectedAnchor) - (Vector2)transform.position;
+            float length = offset.magnitude;
+            Vector2 stretch = length > 1e-6f ? offset * ((length - distance) / length) : Vector2.zero;
+            body.velocity += (stretch * (omega * omega) - body.velocity * (2f * omega)) * dt;
+        }
     }
 
     // 3D colliders: only present (GameObject.CreatePrimitive adds a MeshCollider), no 3D physics.
