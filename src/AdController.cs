@@ -127,7 +127,8 @@ public class AdController : Teltavex.WorkSpacer.WorkSpacerWorker
 				// Undoes the mute applied in ShowIncentivised.
 				soundController.MuteSound(false);
 			}
-			if(adState.Equals("incentivized_result_incomplete"))
+			// A show that fails (no ad ready) ends like an incomplete ad, so the sound comes back.
+			if(adState.Equals("incentivized_result_incomplete") || adState.Equals("failed"))
 			{
 				gameUIController.IncentivisedAdEndedComplete(false);
 				soundController.MuteSound(false);

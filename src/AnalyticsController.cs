@@ -119,7 +119,7 @@ public class AnalyticsController : WorkSpacerWorker {
         // The enum's name is sent rather than its number, so renaming a member changes the
         // reported value but reordering does not.
         string continueTypeName = continueType.ToString();
-        AnalyticsResult result = Analytics.CustomEvent("Retru", new Dictionary<string, object> {
+        AnalyticsResult result = Analytics.CustomEvent("Retry", new Dictionary<string, object> {
             {"Time in level", time},
             {"Level index in game", levelIndex},
             {"Scene name", sceneName},

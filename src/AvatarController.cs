@@ -207,6 +207,7 @@ public sealed class AvatarController : StateKitLite<AvatarStates>
         sequence.AppendCallback(() =>
         {
             touchPickerUper.enabled = true;
+            trail.enabled = true;
         });
 
     }
@@ -446,6 +447,10 @@ public sealed class AvatarController : StateKitLite<AvatarStates>
 
         WallType collisionType = WallType.None;
         collisionType = getWallTypeIfColliding(wallDetectionRadius);
+        if (currentState == AvatarStates.Death)
+        {
+            return; // a hazard in reach killed the avatar
+        }
 
         // On a ceiling bump, horizontal speed drops to half and vertical speed to a fifth. For
         // example, a yAddition of 0.00774 becomes about 0.00155. Setting didHitHead lets the
@@ -584,6 +589,10 @@ public sealed class AvatarController : StateKitLite<AvatarStates>
     void Sliding_Tick()
     {
         WallType wallType = getWallTypeIfColliding(wallDetectionRadius);
+        if (currentState == AvatarStates.Death)
+        {
+            return; // a hazard in reach killed the avatar
+        }
         touchPickerUper.currentDirection = currentlyFreeSide;
         if (HasFlag(wallType, WallType.Vertical) && !HasFlag(wallType, WallType.Horizontal))
         {
@@ -656,6 +665,10 @@ public sealed class AvatarController : StateKitLite<AvatarStates>
     {
 
         WallType wallType = getWallTypeIfColliding(wallDetectionRadius);//wall detect radius was 0.09f
+        if (currentState == AvatarStates.Death)
+        {
+            return; // a hazard in reach killed the avatar
+        }
 
         // Oblique motion continues only while the contact is purely oblique. Any floor, wall or
         // ceiling contact sends the check to the wider radius, which decides the next state.
@@ -720,6 +733,10 @@ public sealed class AvatarController : StateKitLite<AvatarStates>
     {
 
         WallType wallType = getWallTypeIfColliding(wallDetectionRadius);//wall detect radius was 0.09f
+        if (currentState == AvatarStates.Death)
+        {
+            return; // a hazard in reach killed the avatar
+        }
 
         if (HasFlag(wallType, WallType.Horizontal))
         {
@@ -885,7 +902,8 @@ public sealed class AvatarController : StateKitLite<AvatarStates>
         currentState = AvatarStates.Death;
         canTryToShowAd = true;
 
-        screenShake.ShakeDeath();
+        if (screenShake)
+            screenShake.ShakeDeath();
 
     }
 
@@ -893,7 +911,8 @@ public sealed class AvatarController : StateKitLite<AvatarStates>
     {
         if (!GodMode) hasShield = false;
         shieldMotionController.BreakShield();
-        screenShake.ShakeShield();
+        if (screenShake)
+            screenShake.ShakeShield();
 
         soundController.HitShield();
 
@@ -1195,17 +1214,17 @@ public sealed class AvatarController : StateKitLite<AvatarStates>
             return;
         }
         SecretLevelPortal portal = collider.gameObject.GetComponent<SecretLevelPortal>();
-        // Entering a portal pauses the avatar and then tweens it into the portal. The loader call
-        // is passed true so that it runs on unscaled time while the time scale is 0.
+        // Entering a portal pauses the avatar and then tweens it into the portal. The tweens and the
+        // loader call run on unscaled time, as the time scale is 0.
         if (portal.CheckPortal())
         {
             float time = 0.5f;
 
             portal.UsePortal(false);
             ChangeStateToPause();
-            transform.DOMove(collider.transform.position, time).SetEase(Ease.OutSine);
-            transform.DOScale(Vector3.one * 0.1f, time).SetEase(Ease.InSine);
-            cachedRotatingBackgroundTransform.DOBlendableLocalRotateBy(new Vector3(0, 0, -touchPickerUper.currentDirection * 3000), time, RotateMode.LocalAxisAdd).SetEase(Ease.InSine);
+            transform.DOMove(collider.transform.position, time).SetEase(Ease.OutSine).SetUpdate(true);
+            transform.DOScale(Vector3.one * 0.1f, time).SetEase(Ease.InSine).SetUpdate(true);
+            cachedRotatingBackgroundTransform.DOBlendableLocalRotateBy(new Vector3(0, 0, -touchPickerUper.currentDirection * 3000), time, RotateMode.LocalAxisAdd).SetEase(Ease.InSine).SetUpdate(true);
             DOVirtual.DelayedCall(time, () =>
             {
                 levelLoadingManager.AvatarPickedUpPortal(lastCheckpointPosition, collider.transform.position - new Vector3(0f, 0.3f, 0f), hasShield, portal.LevelInfo, useCheckpoints);

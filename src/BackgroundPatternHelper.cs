@@ -8,7 +8,8 @@ public class BackgroundPatternHelper : MonoBehaviour
 {
     Vector3 localScale;
     public float tileMultiplier = 1;
-    float currentTileMultiplier = 1;
+    // No multiplier written yet, so the first call writes the tiling.
+    float currentTileMultiplier = -1;
     // Use this for initialization
     void Awake ()
     {

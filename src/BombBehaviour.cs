@@ -94,7 +94,9 @@ public class BombBehaviour : MonoBehaviour
         
         BombSpriteGO.SetActive(true);
         BombOutlineSpriteGO.SetActive(true);
-        bombTimer.gameObject.SetActive(false);
+        // The timer ring is back as in Awake: shown, at zero scale until the fuse burns.
+        bombTimer.gameObject.SetActive(true);
+        bombTimer.localScale = Vector3.zero;
         
         bombReady = true;
         

@@ -127,10 +127,10 @@ public class BreakableItemHelper : MonoBehaviour
                     transform.localPosition.y + bumpVector.y,
                     transform.localPosition.z
                     );
-                this.transform.localRotation = Quaternion.Euler(
-                    transform.localRotation.x,
-                    transform.rotation.y,
-                    transform.rotation.z + Random.Range(0.5f, 3f) * sign
+                this.transform.localRotation = transform.localRotation * Quaternion.Euler(
+                    0f,
+                    0f,
+                    Random.Range(0.5f, 3f) * sign
                     );
             }
             else

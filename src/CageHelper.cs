@@ -202,7 +202,7 @@ public class CageHelper : MonoBehaviour
         }
     }
     
-    void _Update()
+    void Update()
     {
         if(!didChangeLayer)
         {

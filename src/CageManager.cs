@@ -15,7 +15,7 @@ public class CageManager : StartElementController
     {
         // Looks for cages under the parent, falling back to the grandparent.
         cages = transform.parent.gameObject.GetComponentsInChildren<CageHelper>();
-        if(cages == null)
+        if(cages.Length == 0)
         {
             cages = transform.parent.parent.gameObject.GetComponentsInChildren<CageHelper>();
         }

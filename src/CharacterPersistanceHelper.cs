@@ -116,10 +116,13 @@ public class CharacterPersistenceHelper : MonoBehaviour {
 			//Open file
 			FileStream file = File.Open(Application.persistentDataPath + fileName, FileMode.Open,FileAccess.Read);
 			//Extact the CharacterConfiguraion typed object from the stream of bytes read from the file
-			CharacterConfiguration cfg =(CharacterConfiguration) bf.Deserialize(file);
-			// If deserialising or the merge throws, the stream is not closed.
-			mergeEditorAndLocalConfigurations(cfg);
-			file.Close();
+			try {
+				CharacterConfiguration cfg =(CharacterConfiguration) bf.Deserialize(file);
+				mergeEditorAndLocalConfigurations(cfg);
+			}
+			finally {
+				file.Close();
+			}
 		}
 		else {
 			characterInfoObjects = new CharacterInfoSerialisable[Characters.Length];
@@ -144,8 +147,12 @@ public class CharacterPersistenceHelper : MonoBehaviour {
 			file=File.Create(Application.persistentDataPath + fileName);	
 		}
 		//serialize the CharacterConfiguration instance and save it to the created or found file
-		bf.Serialize(file,new CharacterConfiguration(characterInfoObjects));
-		file.Close();
+		try {
+			bf.Serialize(file,new CharacterConfiguration(characterInfoObjects));
+		}
+		finally {
+			file.Close();
+		}
 	}
 
 	public void DeleteLocalConfiguration() {

@@ -58,8 +58,8 @@ public class CoinController:MonoBehaviour {
 
         //Initialize the coin animation, but don't forward it to a frame yet
         animator.Play(k8Frames, 0, 0);
-        // Playing at time 0 and stopping shows the first frame without running the clip.
-        animator.StopPlayback();
+        // Playing at time 0 at speed 0 shows the first frame without running the clip.
+        animator.speed = 0;
 
 
         //Generate a random delay between 2 animation frames
@@ -83,6 +83,7 @@ public class CoinController:MonoBehaviour {
             animationDelayStamp = Time.time + animationDelay;
 
             //Play an animation frame at that moment
+            animator.speed = 1;
             animator.Play(k8Frames, 0, 0);
         }
     }

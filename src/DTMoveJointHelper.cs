@@ -15,10 +15,11 @@ public class DTMoveJointHelper : MonoBehaviour {
         initialAnchor = joint.connectedAnchor;
 
         // Tweens only the x offset from the anchor captured at Start; the y of
-        // motionEndCoordinates is ignored, and -1 loops forever.
+        // motionEndCoordinates is ignored, and -1 loops until this object is destroyed.
         DOVirtual.Float(0, motionEndCoordinates.x, duration, updateAnchor)
     .SetEase(easeType)
-    .SetLoops(-1, LoopType.Yoyo);
+    .SetLoops(-1, LoopType.Yoyo)
+    .SetLink(gameObject);
     }
 
     void updateAnchor(float xValue) {

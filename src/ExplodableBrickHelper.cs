@@ -114,5 +114,11 @@ public class ExplodableBrickHelper : MonoBehaviour
         transform.rotation = initialRotation;
         GetComponent<Collider2D>().enabled = true;
         gameObject.SetActive(true);
+
+        // The joints explode turned off hold the brick again.
+        foreach(var joint in GetComponentsInChildren<AnchoredJoint2D>())
+        {
+            joint.enabled = true;
+        }
     }
 }

@@ -233,8 +233,8 @@ public class PlayerPrefsHelper : MonoBehaviour {
 
                     savedLevel.IsUnlocked = storedLevel.IsUnlocked;
                     savedLevel.bestScore = storedLevel.bestScore;
-                    savedLevel.levelIndexInGame = index++;
                 }
+                savedLevel.levelIndexInGame = index++;
 
                 savedWorld.WorldLevels[levelIndex] = savedLevel;
             }
@@ -304,6 +304,9 @@ public class PlayerPrefsHelper : MonoBehaviour {
 
     public void ResetPlayerPrefs() {
         PlayerPrefs.DeleteAll();
+        // The values kept from the prefs are read again from the emptied prefs.
+        didInit = false;
+        initPlayerPrefsValues();
 
         deleteLocalWorldConfiguration();
         loadLocalWorldConfiguration();
@@ -328,8 +331,11 @@ public class PlayerPrefsHelper : MonoBehaviour {
             file = File.Create(Application.persistentDataPath + "/playerInfo.dat");
         }
 
-        bf.Serialize(file, PersistentConfiguration);
-        file.Close();
+        try {
+            bf.Serialize(file, PersistentConfiguration);
+        } finally {
+            file.Close();
+        }
     }
 
     void loadLocalWorldConfiguration() {
@@ -337,9 +343,12 @@ public class PlayerPrefsHelper : MonoBehaviour {
         if (File.Exists(Application.persistentDataPath + "/playerInfo.dat")) {
             BinaryFormatter bf = new BinaryFormatter();
             FileStream file = File.Open(Application.persistentDataPath + "/playerInfo.dat", FileMode.Open, FileAccess.Read);
-            var loadedLevelsConfiguration = (PersistentConfiguration)bf.Deserialize(file);
-            this.PersistentConfiguration = getMergedLevelConfiguration(loadedLevelsConfiguration);
-            file.Close();
+            try {
+                var loadedLevelsConfiguration = (PersistentConfiguration)bf.Deserialize(file);
+                this.PersistentConfiguration = getMergedLevelConfiguration(loadedLevelsConfiguration);
+            } finally {
+                file.Close();
+            }
         }
         else {
             this.PersistentConfiguration = new PersistentConfiguration(levelsConfigurationHolder.GameWorlds);

@@ -46,7 +46,7 @@ public class PrefabSingleton<T> : MonoBehaviour where T : MonoBehaviour {
         }
     }
 
-    public void OnDestroy() {
+    public void OnApplicationQuit() {
 
         if (_instance != null && _instance.gameObject == gameObject) {
             applicationIsQuitting = true;

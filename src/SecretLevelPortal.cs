@@ -229,9 +229,10 @@ public class SecretLevelPortal : MonoBehaviour {
         doorRight.color = Color.white;
         doorLeft.color = Color.white;
 
-        // get door renderers bounds and apply some offset in order for animation to work
-        doorLeft.transform.DOBlendableLocalMoveBy(new Vector3(-doorLeft.bounds.size.x * 1.1f, 0, 0), animationDuration).SetEase(Ease.Linear);
-        doorRight.transform.DOBlendableLocalMoveBy(new Vector3(doorRight.bounds.size.x * 1.1f, 0, 0), animationDuration).SetEase(Ease.Linear);
+        // get door renderers bounds and apply some offset in order for animation to work; the
+        // targets are taken from the rest positions, so opening again leaves the doors where they are.
+        doorLeft.transform.DOLocalMoveX(doorLeftInitialLocalPosition.x - doorLeft.bounds.size.x * 1.1f, animationDuration).SetEase(Ease.Linear);
+        doorRight.transform.DOLocalMoveX(doorRightInitialLocalPosition.x + doorRight.bounds.size.x * 1.1f, animationDuration).SetEase(Ease.Linear);
     }
 
     /// <summary>

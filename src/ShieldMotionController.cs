@@ -90,7 +90,7 @@ public class ShieldMotionController : MonoBehaviour {
 
 		// The bob is Sin(time * 20) scaled to 0.05 units.
 		transform.localPosition = Vector3.Lerp(this.transform.localPosition + new Vector3(-freeSide * 0.3f, 0.2f, 0), positionDelta * 2.5f + new Vector3( 0, yOffset * 0.05f, 0), 0.5f); 
-		transform.localRotation = Quaternion.Euler(0f, 0f, Mathf.Lerp(transform.localRotation.z, - freeSide * 40, 0.6f));
+		transform.localRotation = Quaternion.Lerp(transform.localRotation, Quaternion.Euler(0f, 0f, - freeSide * 40), 0.6f);
 	}
 
 	public void UpdatePositionForObliqueSliding(int freeSide) {
@@ -102,7 +102,7 @@ public class ShieldMotionController : MonoBehaviour {
 		float yOffset = Mathf.Sin (Time.time * 20);
 
 		transform.localPosition = Vector3.Lerp(this.transform.localPosition + new Vector3(-freeSide * 0.39f, -0.19f, 0), new Vector3( 0, yOffset * 0.05f, 0), 0.5f); 
-		transform.localRotation = Quaternion.Euler(0f, 0f, Mathf.Lerp(transform.localRotation.z, - freeSide * 90, 0.6f));
+		transform.localRotation = Quaternion.Lerp(transform.localRotation, Quaternion.Euler(0f, 0f, - freeSide * 90), 0.6f);
 	}
 
 	public void UpdatePositionForIdle(int runDirection) {
@@ -131,7 +131,7 @@ public class ShieldMotionController : MonoBehaviour {
 	
 	/// <summary>
 	/// Must be called after Start and before any UpdatePosition call. A new shard set is cut on
-	/// each show.
+	/// each show; the previous set, hidden or still flying, is destroyed first.
 	/// </summary>
 	public void ShowShield(Transform avatarTransform) {
 		cachedAvatarTransform = avatarTransform;
@@ -140,6 +140,7 @@ public class ShieldMotionController : MonoBehaviour {
 		cachedSpriteRenderer.enabled = true;
 
 		// Shards are built hidden now, so breaking only needs to enable them.
+		resetExplosion();
 		breakSprite();
 	}
 	
@@ -177,6 +178,11 @@ public class ShieldMotionController : MonoBehaviour {
 			for (int i = 0; i < shards.Length; i++) {
 				Destroy(shards[i].shardTransform.gameObject);
 			}
+			// A copy made in breakSprite goes with its shards.
+			if (sharedMaterialReference != this.cachedSpriteRenderer.sharedMaterial) {
+				Destroy(sharedMaterialReference);
+			}
+			shards = null;
 		}
 	}
 

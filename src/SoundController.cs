@@ -163,18 +163,14 @@ public class SoundController : MonoBehaviour
 		menuFireSource.outputAudioMixerGroup = UIAudioMixerGroup;
 		menuFireSource.loop = true;
 
-		// Runs before levelMusicSource is created, so the fade-out on levelMusicSource inside
-		// PlayMenuMusic sees a null source on this first call.
-		PlayMenuMusic();
-
-
-
 		levelMusicSource = base.gameObject.AddComponent<AudioSource>();
 		levelMusicSource.outputAudioMixerGroup = MusicAudioMixerGroup;
 		levelMusicSource.loop = true;
+
+		PlayMenuMusic();
 		
-		// Applies the saved settings, then a level scene overrides them with full volume; both
-		// setters also write the value back to PlayerPrefs.
+		// Applies the saved settings, then a level scene overrides them with full volume on the
+		// mixer only, so the saved settings stay.
 		SetMusicVolume(PlayerPrefsHelper.MusicVolume);
 		SetSoundVolume(PlayerPrefsHelper.SoundVolume);
 
@@ -183,8 +179,8 @@ public class SoundController : MonoBehaviour
 
 		if(Grid.Instance.LevelLoadingManager.IsInLevelScene)
 		{
-			SetSoundVolume(1f); 
-			SetMusicVolume(1f); 
+			MasterAudioMixer.SetFloat("SoundVolume", scale(0, 1, -80, 0, volumeBarCurve.Evaluate(1f)));
+			MasterAudioMixer.SetFloat("MusicVolume", scale(0, 1, -80, 0, volumeBarCurve.Evaluate(1f)));
 		}
 	}
 
@@ -266,8 +262,8 @@ public class SoundController : MonoBehaviour
 	private Tween hazardsTween;
 	/// <summary>
 	/// Fades the hazards mixer level to the target over 1.5 s. A new target kills any running fade,
-	/// and the stored level jumps to the target at once, so the next fade starts from the target
-	/// even if the previous one was cut short.
+	/// and the next fade starts from the level the mixer is at, even if the previous one was cut
+	/// short.
 	/// </summary>
 	public void AdjustHazardsLevel(float value)
 	{
@@ -277,6 +273,7 @@ public class SoundController : MonoBehaviour
 			{
 				hazardsTween.Kill();
 			}
+			SoundAudioMixer.GetFloat("HazardsVolume", out currentHazarsdLevel);
 			hazardsTween = DOVirtual.Float(currentHazarsdLevel, value, 1.5f, setHazardsLevel);
 			currentHazarsdLevel = value;
 		}
@@ -303,7 +300,6 @@ public class SoundController : MonoBehaviour
 	{
 
 
-		// On the first call from Init this source does not exist yet.
 		levelMusicSource.DOFade(0, .3f);
 
 

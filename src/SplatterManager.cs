@@ -101,10 +101,10 @@ public class SplatterManager : MonoBehaviour
 			splatterArea = splatterGO.GetComponent<SplatterArea>();
 		}
 
-		// Converts the hit into local space and adds it back to the sprite's world position for
-		// the branch spawn.
+		// Converts the hit into local space and back through the sprite's transform, so its
+		// rotation and scale are applied, for the branch spawn.
 		Vector3 localHitPoint = pressedSpriteGO.transform.InverseTransformPoint(position);
-		SplatterUtils.SpawnBranch(splatterBranchPrefab, pressedSpriteGO.transform, splatterArea, defaultSettings, pressedSpriteGO.transform.position + localHitPoint, direction);
+		SplatterUtils.SpawnBranch(splatterBranchPrefab, pressedSpriteGO.transform, splatterArea, defaultSettings, pressedSpriteGO.transform.TransformPoint(localHitPoint), direction);
 
 	}
 

@@ -118,9 +118,12 @@ public class SpriteBreaker : MonoBehaviour
 		for( int i = 0 ; i < smokeParticles.Count ; i++ ){
 			var smokeTransform = smokeParticles[ i ].gameObject.transform;
 			for( int s = 0 ; s < shards.Length ; s++ ){
-				// Z is taken from the shard so only x and y decide containment.
-				var smokeVector= new Vector3( smokeTransform.position.x , smokeTransform.position.y , shards[ s ].shardRenderer.transform.position.z );
-				if( shards[ s ].shardRenderer.bounds.Contains( smokeVector ) ){
+				// Z is taken from the shard so only x and y decide containment. The shard's mesh is
+				// used, in its own space, because its renderer is disabled and has empty bounds.
+				var shardBounds = shards[ s ].shardRenderer.GetComponent<MeshFilter>().sharedMesh.bounds;
+				var smokeVector= shards[ s ].shardTransform.InverseTransformPoint( smokeTransform.position );
+				smokeVector.z = shardBounds.center.z;
+				if( shardBounds.Contains( smokeVector ) ){
 					smokeTransform.parent = shards[ s ].shardTransform;
 					shards[ s ].smokeParticles = smokeParticles[ i ];
 

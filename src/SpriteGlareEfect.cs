@@ -42,7 +42,13 @@ public class SpriteGlareEfect : MonoBehaviour {
 		cachedMaterial.SetTextureOffset( "_GlareTex" , randomStart );
 
 		// Duration and delay get up to +30% random extra; OnComplete restarts the pass, so the
-		// loop never stops on its own.
-		cachedMaterial.DOOffset( randomEnd , "_GlareTex" , duration + ( duration - Random.value * duration ) * 0.3f ).SetDelay( delay + ( delay - Random.value * delay ) * 0.3f).OnComplete( tweenOffset );
+		// loop only stops when this object is destroyed.
+		cachedMaterial.DOOffset( randomEnd , "_GlareTex" , duration + ( duration - Random.value * duration ) * 0.3f ).SetDelay( delay + ( delay - Random.value * delay ) * 0.3f).OnComplete( tweenOffset ).SetLink( gameObject );
+	}
+
+	void OnDestroy()
+	{
+		// The material instance made in Start goes with the sprite.
+		Destroy( cachedMaterial );
 	}
 }

@@ -152,7 +152,7 @@ public class CameraTests : GameTest {
 		Host.Run(1.2f);
 		Assert.Equal(7f, delayed.transform.position.y, 0.1f);
 		Assert.True(inertial.transform.position.y > 1f, "the inertial camera moves up after the avatar");
-		near(new Vector3(0, 6.995f, -10), target.transform.position);
+		near(new Vector3(0, 7.005f, -10), target.transform.position);
 		// The resort camera's spring has pulled it onto the target.
 		near(target.transform.position, resort.transform.position, 0.05f);
 

@@ -22,11 +22,12 @@ public abstract class GameTest : IDisposable {
 	}
 
 	/// <summary>
-	/// PlayerPrefsHelper keeps what it read from the prefs in statics, which outlive Host.Reset; a new
-	/// process reads them again.
+	/// PlayerPrefsHelper keeps what it read from the prefs in statics, and the Grid singleton whether the
+	/// game quit; they outlive Host.Reset, and a new process starts them again.
 	/// </summary>
 	static void forgetPrefsStatics() {
 		typeof(PlayerPrefsHelper).GetField("didInit", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		typeof(PrefabSingleton<Grid>).GetField("applicationIsQuitting", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 	}
 
 	/// <summary>

@@ -1,6 +1,7 @@
 // Stand-in for DOTween (DG.Tweening): the DOTween and DOVirtual entry points and the fluent settings and
 // control extensions on tweens, over the small engine in Tween.cs.
 using System;
+using UnityEngine;
 
 namespace DG.Tweening
 {
@@ -53,6 +54,13 @@ namespace DG.Tweening
 		{
 			if (t == null || t.started || t.parent != null) return t;
 			t.delay = t.delayLeft = delay;
+			return t;
+		}
+
+		// Kills the tween once that GameObject is destroyed.
+		public static T SetLink<T>(this T t, GameObject gameObject) where T : Tween
+		{
+			if (t != null) t.link = gameObject;
 			return t;
 		}
 

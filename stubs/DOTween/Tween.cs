@@ -19,6 +19,7 @@ namespace DG.Tweening
 	{
 		internal object target;
 		internal bool unityTarget;
+		internal GameObject link;
 		internal float duration, delay, delayLeft, elapsed;
 		internal int loops = 1, loopIndex = -1, epoch;
 		internal LoopType loopType;
@@ -30,8 +31,9 @@ namespace DG.Tweening
 
 		internal Tween() { }
 
-		// Safe mode: a tween on a destroyed (or never given) Unity object dies quietly.
-		internal bool TargetLost => unityTarget && (target as UnityEngine.Object) == null;
+		// Safe mode: a tween on a destroyed (or never given) Unity object dies quietly; so does one
+		// whose linked GameObject was destroyed.
+		internal bool TargetLost => (unityTarget && (target as UnityEngine.Object) == null) || (!ReferenceEquals(link, null) && link == null);
 		internal float FullDuration => loops < 0 ? float.PositiveInfinity : duration * loops;
 
 		internal virtual void Startup() { }

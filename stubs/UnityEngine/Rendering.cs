@@ -37,11 +37,13 @@ namespace UnityEngine
 
         public bool isVisible { get { return visible.Contains(this); } }
 
-        // World AABB of the local box the renderer draws (from its sprite or mesh).
+        // World AABB of the local box the renderer draws (from its sprite or mesh); empty, as in Unity,
+        // for a disabled renderer or an inactive object.
         public Bounds bounds
         {
             get
             {
+                if (!enabled || !gameObject.activeInHierarchy) return new Bounds(Vector3.zero, Vector3.zero);
                 Vector3 lmin, lmax;
                 if (!LocalBox(out lmin, out lmax)) return new Bounds(transform.position, Vector3.zero);
                 Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), max = -min;
