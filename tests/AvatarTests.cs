@@ -1,6 +1,7 @@
 using System;
 using StandIn;
 using UnityEngine;
+using DG.Tweening;
 using Xunit;
 
 /// <summary>
@@ -145,13 +146,24 @@ public class AvatarTests : LevelTest {
 		Assert.Equal(LevelScenes.StartPosition, Position);
 		Assert.Equal(UIStates.Play, UI.publicCurrentState);
 
+		// A spike block slides onto the jumping avatar: the jump's own check kills it, for good.
+		Tap();
+		GameObject spikes = null;
+		AddScene(() => spikes = Art.Block("SlidingSpikes", null, new Vector2(4f, 8f), new Vector2(0.5f, 0.5f), 0f, "Hazard", "Default"));
+		spikes.transform.DOMove(Position, 0.05f);
+		Assert.True(RunUntil(() => State != AvatarStates.Jumping, 1f));
+		Assert.Equal(AvatarStates.Death, State);
+		UnityEngine.Object.Destroy(spikes);
+		Assert.True(RunUntil(() => State == AvatarStates.Idle, 2f));
+		Assert.Equal(2, Avatar.NumberOfDeaths);
+
 		// Over the checkpoint (its flag goes up), along the floor and into the pit again.
 		Tap();
 		Place(3f, 0.8f);
 		Host.Step(2);
 		Assert.True(Active("CheckpointFlag"));
 		Assert.True(RunUntil(() => State == AvatarStates.Death, 3f));
-		Assert.Equal(2, Avatar.NumberOfDeaths);
+		Assert.Equal(3, Avatar.NumberOfDeaths);
 
 		// Now it waits at the checkpoint behind the retry screen.
 		Assert.True(RunUntil(() => State == AvatarStates.Idle, 2f));
@@ -254,6 +266,8 @@ public class AvatarTests : LevelTest {
 	[Fact]
 	public void BrokenShieldIgnoresHazardsOnlyForTheGracePeriod() {
 		Boot();
+		// A level played without a screen shake: the break and the death go on without one.
+		UnityEngine.Object.Destroy(GameObject.Find("ScreenShake"));
 		Prefs.TotalShields = 1;
 		StartLevel();
 		Click("FreeShieldButton");

@@ -22,12 +22,15 @@ public abstract class GameTest : IDisposable {
 	}
 
 	/// <summary>
-	/// PlayerPrefsHelper keeps what it read from the prefs in statics, and the Grid singleton whether the
-	/// game quit; they outlive Host.Reset, and a new process starts them again.
+	/// PlayerPrefsHelper keeps what it read from the prefs in statics, the Grid singleton whether the
+	/// game quit, the avatars the screen shake they found; they outlive Host.Reset, and a new process
+	/// starts them again.
 	/// </summary>
 	static void forgetPrefsStatics() {
-		typeof(PlayerPrefsHelper).GetField("didInit", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-		typeof(PrefabSingleton<Grid>).GetField("applicationIsQuitting", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		const BindingFlags statics = BindingFlags.NonPublic | BindingFlags.Static;
+		typeof(PlayerPrefsHelper).GetField("didInit", statics).SetValue(null, false);
+		typeof(PrefabSingleton<Grid>).GetField("applicationIsQuitting", statics).SetValue(null, false);
+		typeof(AvatarController).GetField("screenShake", statics).SetValue(null, null);
 	}
 
 	/// <summary>

@@ -6,6 +6,7 @@ using Prime31.StateKit;
 using StandIn;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -97,6 +98,9 @@ public class PropsTests : GameTest {
 		Host.Run(1.5f);
 		Assert.Equal(AvatarStates.Idle, avatar.publicCurrentState);
 		Assert.True(touchBomb.BombSpriteGO.activeSelf);
+		// The timer ring is back for the next fuse, at zero size until it burns.
+		Assert.True(touchBomb.bombTimer.gameObject.activeSelf);
+		Assert.Equal(Vector3.zero, touchBomb.bombTimer.localScale);
 		Assert.True(kept.isKinematic);
 		Assert.Equal(new Vector3(1.5f, 6.1f, 0f), kept.transform.position);
 		Assert.False(lost.isKinematic);
@@ -232,7 +236,9 @@ public class PropsTests : GameTest {
 			Transform level = new GameObject("Level").transform;
 			playerCage = cage(level, "PlayerCage", new Vector3(0, 3, 0), true);
 			otherCage = cage(level, "OtherCage", new Vector3(3, 3, 0), false);
-			manager = Art.Object("CageManager", level, Vector3.zero).AddComponent<CageManager>();
+			// The manager sits a level down, so it finds the cages under its grandparent.
+			Transform start = Art.Object("Start", level, Vector3.zero).transform;
+			manager = Art.Object("CageManager", start, Vector3.zero).AddComponent<CageManager>();
 		});
 		Transform mid = playerCage.Find("Cage/New/Mid");
 		Assert.Same(mid, manager.avatarTransform);
@@ -272,6 +278,10 @@ public class PropsTests : GameTest {
 		hazard.AddComponent<Rigidbody2D>().isKinematic = true;
 		EndGameDestroyerHazard rising = hazard.AddComponent<EndGameDestroyerHazard>();
 		rising.hazardExplosionParticles = Art.Particles("HazardExplosion", hazard.transform);
+		// Two trail smokes, over the sprite's upper and lower right quarters.
+		for (int i = 0; i < 2; i++) {
+			Art.Particles("TrailSmoke", hazard.transform).transform.position += new Vector3(0.25f, 0.25f - 0.5f * i, 0f);
+		}
 		SpriteBreaker breaker = Art.SpriteObject("HazardSprite", hazard.transform, hazard.transform.position).gameObject.AddComponent<SpriteBreaker>();
 		// The shards fly up and right and turn along these.
 		foreach (string curves in new[] { "m_xCurves", "m_yCurves", "m_rCurves" }) {
@@ -302,6 +312,10 @@ public class PropsTests : GameTest {
 		Assert.Equal(4, shards.Length);
 		Assert.All(shards, shard => Assert.True(shard.enabled));
 		Assert.True(hazard.hazardExplosionParticles.isPlaying);
+		// The shards over the trail smokes carry them.
+		ParticleSystem[] smokes = sprite.GetComponentsInChildren<ParticleSystem>(true);
+		Assert.Equal(2, smokes.Length);
+		Assert.All(smokes, smoke => Assert.StartsWith("Shard", smoke.transform.parent.name));
 
 		Host.Run(0.6f);
 		Assert.Equal(AvatarStates.Death, GlobalVars.AvatarController.publicCurrentState);
@@ -556,7 +570,10 @@ public class PropsTests : GameTest {
 		Host.Run(1.2f);
 		Assert.Equal(AvatarStates.Death, avatar.publicCurrentState);
 		Assert.NotNull(hazard.transform.Find("SplatterArea"));
-		Assert.NotNull(hazard.transform.Find("SplatterBranch(Clone)"));
+		// The branch grows where the avatar hit the top of the (scaled) spike block.
+		Vector3 branch = hazard.transform.Find("SplatterBranch(Clone)").position;
+		Assert.Equal(4.4f, branch.y, 2);
+		Assert.InRange(branch.x, 2.7f, 3.9f);
 		Material surface = hazard.GetComponent<SpriteRenderer>().sharedMaterial;
 		Assert.Equal(100f, surface.GetFloat("_StencilRef"));
 		Assert.Equal(1f, surface.GetFloat("_EffectAmount"));
@@ -572,15 +589,18 @@ public class PropsTests : GameTest {
 
 	[Fact]
 	public void ShieldTakesTheHitAndBreaksIntoShardsThatFlyThenGo() {
+		// Two shields on the arc, two more up by the left wall.
 		startLevel(() => {
 			spikes();
-			GameObject pickup = trigger("ShieldPickup", new Vector2(-0.85f, 4.7f), new Vector2(0.6f, 0.6f));
-			pickup.tag = "Shield";
-			pickup.AddComponent<MoveObjectHelper>();
-			ShieldPickUpHelper helper = pickup.AddComponent<ShieldPickUpHelper>();
-			helper.EnableOnPickUp = true;
-			helper.pickupParticleSystem = Art.Particles("PickupParticles", pickup.transform);
-			helper.sparkParticleSystem = Art.Particles("SparkParticles", pickup.transform);
+			foreach (Vector2 at in new[] { new Vector2(-0.85f, 4.7f), new Vector2(0.4f, 5.15f), new Vector2(-3f, 9f), new Vector2(-3f, 11f) }) {
+				GameObject pickup = trigger("ShieldPickup", at, new Vector2(0.6f, 0.6f));
+				pickup.tag = "Shield";
+				pickup.AddComponent<MoveObjectHelper>();
+				ShieldPickUpHelper helper = pickup.AddComponent<ShieldPickUpHelper>();
+				helper.EnableOnPickUp = true;
+				helper.pickupParticleSystem = Art.Particles("PickupParticles", pickup.transform);
+				helper.sparkParticleSystem = Art.Particles("SparkParticles", pickup.transform);
+			}
 		});
 		AvatarController avatar = tap();
 		ShieldMotionController shield = avatar.shieldMotionController;
@@ -597,6 +617,21 @@ public class PropsTests : GameTest {
 		Assert.All(shards, shard => Assert.True(shard.enabled));
 		Host.Run(1f);
 		Assert.Empty(shield.GetComponentsInChildren<MeshRenderer>());
+
+		// Armed again and broken on the spikes, then armed while its shards fly: they go, and the
+		// new shield keeps its own hidden set.
+		avatar.transform.position = new Vector3(-3f, 9f, 0f);
+		Host.Step(2);
+		avatar.transform.position = new Vector3(3.3f, 4.7f, 0f);
+		Host.Step(2);
+		Assert.False(sprite.enabled);
+		avatar.transform.position = new Vector3(-3f, 11f, 0f);
+		Host.Step(2);
+		Assert.True(sprite.enabled);
+		Host.Run(1.2f);
+		shards = shield.GetComponentsInChildren<MeshRenderer>();
+		Assert.Equal(4, shards.Length);
+		Assert.All(shards, shard => Assert.False(shard.enabled));
 	}
 
 	[Fact]
@@ -667,6 +702,11 @@ public class PropsTests : GameTest {
 		Assert.Equal(1f, shine.GetTextureOffset("_GlareTex").x);
 		Assert.InRange(smallest, 1f, 1.5f);
 		Assert.InRange(largest, smallest + 0.05f, 1.5f);
+
+		// The glare's material copy goes with its sprite.
+		UnityEngine.Object.Destroy(glare.gameObject);
+		Host.Step();
+		Assert.True(shine == null);
 	}
 
 	// ---- 31 small tools ----
@@ -728,7 +768,9 @@ public class PropsTests : GameTest {
 	public void EntitiesHoldOneComponentPerExactTypeAndReplaceOnlyWhenForced() {
 		AudioSource first = null, second = null;
 		AudioListener listener = null;
+		Entities entities = null;
 		LoadScene(() => {
+			entities = new GameObject("Entities").AddComponent<Entities>();
 			first = new GameObject("First").AddComponent<AudioSource>();
 			second = new GameObject("Second").AddComponent<AudioSource>();
 			listener = first.gameObject.AddComponent<AudioListener>();
@@ -744,6 +786,12 @@ public class PropsTests : GameTest {
 		Assert.True(Entities.UnregisterComponent(second));
 		Assert.Null(Entities.GetRegisteredComponent(typeof(AudioSource)));
 		Assert.True(Entities.UnregisterComponent(typeof(AudioListener)));
+
+		// The singleton goes with its scene; the scene loaded again finds its new one.
+		Assert.Same(entities, Entities.Instance);
+		SceneManager.LoadScene(0);
+		Host.Step();
+		Assert.Same(entities, Entities.Instance);
 	}
 
 	class Logged : SKMecanimState<List<string>> {

@@ -100,6 +100,9 @@ public class SaveTests : GameTest {
 		Assert.Equal(200, second.bestScore);
 		Assert.Equal("Dungeon5", Level(1, 4).SceneName);
 		Assert.False(Level(1, 4).IsUnlocked);
+		// Numbered in the game's order like the others, before the secret levels.
+		Assert.Equal(9, Level(1, 4).levelIndexInGame);
+		Assert.Equal(10, Level(2, 0).levelIndexInGame);
 
 		// A later start of the same build is no fresh install: the saved data wins.
 		Level(0, 1).showUnlockMessage = true;

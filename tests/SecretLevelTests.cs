@@ -94,6 +94,9 @@ public class SecretLevelTests : LevelTest {
 		Place(0f, 11f);
 		Host.Run(0.5f);
 		Assert.True(LeftDoorX(portal) < closed - 0.05f);
+		// Leaving it checks it again; its doors stay open by their width and a tenth (0.55).
+		Host.Run(2.5f);
+		Assert.Equal(closed - 0.55f, LeftDoorX(portal), 2);
 		Assert.True(portal.GetComponent<Collider2D>().enabled);
 		Place(0f, 11f);
 		Host.Step();
