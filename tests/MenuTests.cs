@@ -301,6 +301,8 @@ public class MenuTests : GameTest {
 		Boot();
 		Prefs.UnlockDependenciesForFinishedLevel(0, 0);
 		Prefs.TotalCurrency = 30;
+		// The ninja bought in this first session, before anything was saved.
+		CharacterPersistenceHelper.instance.getCharacterWithId(1).CharacterInfoSerialisable.IsUnlocked = true;
 		Click("StartPlayButton");
 		Host.Run(1f);
 		Click("WorldSelectSettingsButton");
@@ -322,6 +324,7 @@ public class MenuTests : GameTest {
 		Assert.Equal("0", Label("TotalCurrencyLabel"));
 		Assert.False(Interactable("Forest_Level2"));
 		Assert.Equal("0/4", Label("WorldStarsLabel"));
+		Assert.False(CharacterPersistenceHelper.instance.getCharacterWithId(1).CharacterInfoSerialisable.IsUnlocked);
 	}
 
 	[Fact]
