@@ -18,15 +18,15 @@ public abstract class GameTest : IDisposable {
 
 	protected GameTest() {
 		Host.Reset();
-		forgetPrefsStatics();
+		forgetProcessStatics();
 	}
 
 	/// <summary>
 	/// PlayerPrefsHelper keeps what it read from the prefs in statics, the Grid singleton whether the
-	/// game quit, the avatars the screen shake they found; they outlive Host.Reset, and a new process
-	/// starts them again.
+	/// game quit, and AvatarController the screen shake it found; they outlive Host.Reset, and a new
+	/// process starts them again.
 	/// </summary>
-	static void forgetPrefsStatics() {
+	static void forgetProcessStatics() {
 		const BindingFlags statics = BindingFlags.NonPublic | BindingFlags.Static;
 		typeof(PlayerPrefsHelper).GetField("didInit", statics).SetValue(null, false);
 		typeof(PrefabSingleton<Grid>).GetField("applicationIsQuitting", statics).SetValue(null, false);
@@ -58,7 +58,7 @@ public abstract class GameTest : IDisposable {
 	protected void Relaunch() {
 		Host.Quit();
 		Host.Reset();
-		forgetPrefsStatics();
+		forgetProcessStatics();
 	}
 
 	/// <summary>
