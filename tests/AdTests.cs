@@ -7,8 +7,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The online services the Grid's workers start: ads (job 17), analytics (job 18) and the sign-in
-/// (job 19; the finish's leaderboard score is tried in FinishTests).
+/// The online services the Grid's workers start: ads, analytics and the sign-in (the
+/// finish's leaderboard score is tried in FinishTests).
 /// </summary>
 public class AdTests : GameTest {
 

@@ -61,7 +61,7 @@ public abstract class LevelTest : GameTest {
 }
 
 /// <summary>
-/// The avatar's moves (job 6), death and respawn (job 7), pick-ups (job 8) and shields (job 9).
+/// The avatar's moves, death and respawn, pick-ups and shields.
 /// </summary>
 public class AvatarTests : LevelTest {
 

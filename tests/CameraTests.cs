@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 21: the cameras, in small scenes with an avatar the test moves (its controller off: Idle).
+/// The cameras, in small scenes with an avatar the test moves (its controller off: Idle).
 /// </summary>
 public class CameraTests : GameTest {
 

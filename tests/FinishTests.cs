@@ -5,8 +5,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The ends of a try: the retry screen after a death past the checkpoint (job 11) and the finish
-/// screen (job 12). The avatar is put on the checkpoint, the spikes, the coin or the exit of the
+/// The ends of a try: the retry screen after a death past the checkpoint and the finish screen.
+/// The avatar is put on the checkpoint, the spikes, the coin or the exit of the
 /// example's level; the game does the rest.
 /// </summary>
 public class FinishTests : GameTest {

@@ -7,8 +7,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The menu, played through its buttons: boot (job 1), the start screen (2), world select (3),
-/// characters (4), starting a level (5), pause (10), settings (14) and the shop (15).
+/// The menu, played through its buttons: boot, the start screen, world select, characters,
+/// starting a level, pause, settings and the shop.
 /// </summary>
 public class MenuTests : GameTest {
 

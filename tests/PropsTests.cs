@@ -11,7 +11,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 22 to 31: level props and small tools, in small scenes or added to the example's first
+/// Level props and small tools, in small scenes or added to the example's first
 /// level on the arc of the avatar's first jump.
 /// </summary>
 public class PropsTests : GameTest {
@@ -44,7 +44,7 @@ public class PropsTests : GameTest {
 		return go;
 	}
 
-	// ---- 22 bomb ----
+	// ---- bomb ----
 
 	static BombBehaviour bomb(Vector2 at, bool explodeOnTouch) {
 		GameObject root = Art.Object("Bomb", null, at);
@@ -126,7 +126,7 @@ public class PropsTests : GameTest {
 		Assert.Equal(AvatarStates.Jumping, avatar.publicCurrentState);
 	}
 
-	// ---- 23 breakable items and coin box ----
+	// ---- breakable items and coin box ----
 
 	[Fact]
 	public void AvatarBreaksThroughAPieceNudgesItsNeighbourAndEmptiesACoinBox() {
@@ -198,7 +198,7 @@ public class PropsTests : GameTest {
 		Assert.False(piece.gameObject.activeSelf);
 	}
 
-	// ---- 24 cages and rope ----
+	// ---- cages and rope ----
 
 	static Transform cage(Transform level, string name, Vector3 at, bool playerCage) {
 		Transform root = Art.Object(name, level, at).transform;
@@ -266,7 +266,7 @@ public class PropsTests : GameTest {
 		Assert.True(joined(otherCage));
 	}
 
-	// ---- 25 end-game destroyer ----
+	// ---- end-game destroyer ----
 
 	static GameObject destroyerPrefab() {
 		GameObject root = new GameObject("Destroyer");
@@ -345,7 +345,7 @@ public class PropsTests : GameTest {
 		Assert.Equal(new[] { "First(Clone)", "Second(Clone)", "First(Clone)", "First(Clone)" }, spots.ConvertAll(spot => spot.GetChild(0).name));
 	}
 
-	// ---- 26 end level gate ----
+	// ---- end level gate ----
 
 	[Fact]
 	public void GateOpensAsTheAvatarComesAndShutsWhenItDies() {
@@ -379,7 +379,7 @@ public class PropsTests : GameTest {
 		Assert.False(gate.debrisParticleSystem.isPlaying);
 	}
 
-	// ---- 27 falling rock and rock rain ----
+	// ---- falling rock and rock rain ----
 
 	static GameObject mainCamera() {
 		GameObject cam = Art.Object("MainCamera", null, new Vector3(0, 0, -10));
@@ -430,7 +430,7 @@ public class PropsTests : GameTest {
 		Assert.True(cameBack);
 	}
 
-	// ---- 28 skeleton ----
+	// ---- skeleton ----
 
 	[Fact]
 	public void SkeletonFallsApartWhenTheAvatarHitsABone() {
@@ -457,7 +457,7 @@ public class PropsTests : GameTest {
 		Assert.True(bones.FindAll(bone => !bone.GetComponent<HingeJoint2D>().enabled).Count >= 3);
 	}
 
-	// ---- 29 moving and rotating props ----
+	// ---- moving and rotating props ----
 
 	[Fact]
 	public void MovingPropsFollowTheirTweensAndCurvesAndTurnOnlyOnceSeen() {
@@ -558,7 +558,7 @@ public class PropsTests : GameTest {
 		Assert.True(trail.enabled);
 	}
 
-	// ---- 30 visual helpers ----
+	// ---- visual helpers ----
 
 	[Fact]
 	public void DeathSplattersTheHazardGreysItShakesTheScreenAndPlaysTheDieAnimation() {
@@ -709,7 +709,7 @@ public class PropsTests : GameTest {
 		Assert.True(shine == null);
 	}
 
-	// ---- 31 small tools ----
+	// ---- small tools ----
 
 	[Fact]
 	public void ToolButtonsPlayARandomClipAndCycleTheJumpSound() {

@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 16, saves: PlayerPrefs, the levels file merged into a new build's levels, the character file.
+/// Saves: PlayerPrefs, the levels file merged into a new build's levels, the character file.
 /// </summary>
 public class SaveTests : GameTest {
 

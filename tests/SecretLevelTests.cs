@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// Secret levels (job 13): the portal's dice, its blocker and break animation, the way in and the
+/// Secret levels: the portal's dice, its blocker and break animation, the way in and the
 /// way back out.
 /// </summary>
 public class SecretLevelTests : LevelTest {

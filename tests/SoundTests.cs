@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 20, sound: world music, volumes through the curve, brick clips, the destroyer explosion and
+/// Sound: world music, volumes through the curve, brick clips, the destroyer explosion and
 /// the avatar's sounds. Muting for ads is tried in AdTests.
 /// </summary>
 public class SoundTests : GameTest {
