@@ -299,7 +299,7 @@ public class GameUIController : StateKitLite<UIStates>
 
 		// Places the title a full screen height above its rest Y, so its 0.2 s drop at duration +
 		// 1 s reads as a fall onto the character.
-		TitleRT.localPosition = new Vector2 (0, initialTitleY + screenHeight / 1f);
+		TitleRT.localPosition = new Vector2 (0, initialTitleY + screenHeight);
 		startAnimationSequence.Insert (duration + 1f, TitleRT.DOAnchorPosY (initialTitleY, 0.2f).SetEase (Ease.OutFlash).OnComplete (shakeFromStart));
 	}
 
@@ -471,7 +471,7 @@ public class GameUIController : StateKitLite<UIStates>
 		// in the callback once the spikes cover the screen.
 		upDownSpikesIn(callback, 0, levelText, persistentConfigHolder.GameWorlds[worldIndex].LevelButtonTextColor);
 		// Clears the coin counter so the Finish screen scores only coins collected in this level.
-		resetStarCounter ();
+		resetCoinCounter ();
 	}
 
 	public void WorldSelect_OnPlayerClick ()
@@ -611,16 +611,16 @@ public class GameUIController : StateKitLite<UIStates>
 								// handlers.
 								levelButton.onClick.RemoveAllListeners ();
 								levelButton.onClick.AddListener (() => {WorldSelect_OnLevelClick(worldIndexLocal, levelIndexLocal);});
-								Image[] buttonSpriteRenderer = levelButton.GetComponentsInChildren<Image> ();
-								foreach (Image renderer in buttonSpriteRenderer) {
-									renderer.material = null;
+								Image[] buttonImages = levelButton.GetComponentsInChildren<Image> ();
+								foreach (Image image in buttonImages) {
+									image.material = null;
 								}
 								levelButton.GetComponentInChildren<Text> ().color = worldTextColor;
 							} else {
 								levelButton.interactable = false;
-								Image[] buttonSpriteRenderer = levelButton.GetComponentsInChildren<Image> ();
-								foreach (Image renderer in buttonSpriteRenderer) {
-									renderer.material = UIGrayscaleMaterial;
+								Image[] buttonImages = levelButton.GetComponentsInChildren<Image> ();
+								foreach (Image image in buttonImages) {
+									image.material = UIGrayscaleMaterial;
 								}
 								levelButton.GetComponentInChildren<Text>().color = DisabledLevelBtnTextColor;
 							}
@@ -658,9 +658,9 @@ public class GameUIController : StateKitLite<UIStates>
 						}
 					} else {
 						levelButton.interactable = false;
-						Image[] buttonSpriteRenderer = levelButton.GetComponentsInChildren<Image> ();
-						foreach (Image renderer in buttonSpriteRenderer) {
-							renderer.material = UIGrayscaleMaterial;
+						Image[] buttonImages = levelButton.GetComponentsInChildren<Image> ();
+						foreach (Image image in buttonImages) {
+							image.material = UIGrayscaleMaterial;
 						}
 						levelButtonImages [1].enabled = false;
 						levelButtonImages [2].enabled = false;
@@ -677,10 +677,10 @@ public class GameUIController : StateKitLite<UIStates>
 		if (secretWorldInfoSer != null) {
 			// The secret panel has two child groups. Each world owns one "hole" (shown until its
 			// impossible levels unlock) and a block of four level buttons.
-			Transform NumberHoles = secretWorldPanel.GetChild (0);
-			Transform NumberLevels = secretWorldPanel.GetChild (1);
-			Button[] NumberHolesButtons = NumberLevels.GetComponentsInChildren<Button> (true);
-			Button[] NumberLevelsButtons = NumberHoles.GetComponentsInChildren<Button>(true);
+			Transform NumberLevels = secretWorldPanel.GetChild (0);
+			Transform NumberHoles = secretWorldPanel.GetChild (1);
+			Button[] NumberHolesButtons = NumberHoles.GetComponentsInChildren<Button> (true);
+			Button[] NumberLevelsButtons = NumberLevels.GetComponentsInChildren<Button>(true);
 
 			for (int i = 0; i < NumberHolesButtons.Length; i++) {
 				Button NumberHoleButton = NumberHolesButtons [i];
@@ -719,14 +719,14 @@ public class GameUIController : StateKitLite<UIStates>
 								levelButton.onClick.AddListener (() => {
 									WorldSelect_OnLevelClick (playerPrefsHelper.PersistentConfiguration.GameWorlds.Length - 1, buttonIndexLocal);
 								});
-								Image[] buttonSpriteRenderer = levelButton.GetComponentsInChildren<Image> ();
-								foreach (Image renderer in buttonSpriteRenderer) {
-									renderer.material = null;
+								Image[] buttonImages = levelButton.GetComponentsInChildren<Image> ();
+								foreach (Image image in buttonImages) {
+									image.material = null;
 								}
 								// Unfinished secret levels grey only their second image, leaving
 								// the button clickable.
 								if (!levelInfo.isFinished) {
-									buttonSpriteRenderer [1].material = UIGrayscaleMaterial;
+									buttonImages [1].material = UIGrayscaleMaterial;
 								}
 								levelButton.GetComponentInChildren<Text> ().color = worldTextColor;
 							}
@@ -742,14 +742,14 @@ public class GameUIController : StateKitLite<UIStates>
 			Button button = CharacterPersistenceHelper.instance.Characters [i].gameObject.GetComponent<Button> ();
 			button.interactable = CharacterPersistenceHelper.instance.Characters [i].CharacterInfoSerialisable.IsUnlocked;
 			if (CharacterPersistenceHelper.instance.Characters [i].CharacterInfoSerialisable.IsUnlocked) {
-				Image[] buttonSpriteRenderer = button.GetComponentsInChildren<Image> ();
-				foreach (Image renderer in buttonSpriteRenderer) {
-					renderer.material = null;
+				Image[] buttonImages = button.GetComponentsInChildren<Image> ();
+				foreach (Image image in buttonImages) {
+					image.material = null;
 				}
 			} else {
-				Image[] buttonSpriteRenderer = button.GetComponentsInChildren<Image> ();
-				foreach (Image renderer in buttonSpriteRenderer) {
-					renderer.material = UIGrayscaleMaterial;
+				Image[] buttonImages = button.GetComponentsInChildren<Image> ();
+				foreach (Image image in buttonImages) {
+					image.material = UIGrayscaleMaterial;
 				}
 			}
 		}
@@ -841,15 +841,13 @@ public class GameUIController : StateKitLite<UIStates>
 	{
 		// The balance is clamped to 0–1,000,000. The amount is also added to the per-level coin
 		// counter unclamped, including negative amounts.
-		int newAmmount = Mathf.Clamp (playerPrefsHelper.TotalCurrency + ammount, 0, 1000000);
-		playerPrefsHelper.TotalCurrency = newAmmount;
-		increaseCollectedStars (ammount);
+		playerPrefsHelper.TotalCurrency = Mathf.Clamp (playerPrefsHelper.TotalCurrency + ammount, 0, 1000000);
+		increaseCollectedCoins (ammount);
 	}
 
 	public void IncreaseShield (int ammount)
 	{
-		int newAmmount = Mathf.Clamp (playerPrefsHelper.TotalShields + ammount, 0, 1000000);
-		playerPrefsHelper.TotalShields = newAmmount;
+		playerPrefsHelper.TotalShields = Mathf.Clamp (playerPrefsHelper.TotalShields + ammount, 0, 1000000);
 	}
 
 	void updateShieldButtons (bool hide = false)
@@ -1208,7 +1206,7 @@ public class GameUIController : StateKitLite<UIStates>
 
 			string levelText = (currentLevelIndex+1).ToString ();
 			upDownSpikesIn(callback, 0, levelText, persistentConfigHolder.GameWorlds[currentWorldIndex].LevelButtonTextColor);
-			resetStarCounter ();
+			resetCoinCounter ();
 		} else {
 			currentState = UIStates.WorldSelect;
 		}
@@ -1461,8 +1459,7 @@ public class GameUIController : StateKitLite<UIStates>
 	void updateAdCountdownLabels ()
 	{
 		if (!playerPrefsHelper.PurchasedRemoveAds) {
-			// The count is added to the string before ToString, so that call does nothing more.
-			string adCountdownString = ("AD COUNTDOWN: " + adCondtoller.PlaysBeforeAd).ToString ();
+			string adCountdownString = "AD COUNTDOWN: " + adCondtoller.PlaysBeforeAd;
 			AdCountdownLabelWS.text = adCountdownString;
 			AdCountdownLabelRetry.text = adCountdownString;
 			AdCountdownLabelFinish.text = adCountdownString;
@@ -1530,12 +1527,12 @@ public class GameUIController : StateKitLite<UIStates>
 		GameCenterHelper.ShowLeaderboards ();
 	}
 
-	void resetStarCounter ()
+	void resetCoinCounter ()
 	{
 		coinsCollectedSinceLevelStart = 0;
 	}
 
-	void increaseCollectedStars (int ammount)
+	void increaseCollectedCoins (int ammount)
 	{
 		coinsCollectedSinceLevelStart += ammount;
 	}
@@ -1582,19 +1579,19 @@ public class GameUIController : StateKitLite<UIStates>
 	void upDownSpikesIn (TweenCallback callback = null, float delay = 0f, string levelText = null, Color textColor = default(Color))
 	{
 		// Scale is blended by +12 on X and Y from 1, so each spike ends at 13× size.
-		Vector3 random3 = new Vector3(12,12,1);
+		Vector3 spikeScaleIncrease = new Vector3(12,12,1);
 		float duration = 0.5f;
 		transitionAS = DOTween.Sequence ();
 		for (int i = 0; i < LoadLevelTransitionSpikes.Length; i++) {
 			RectTransform rt = LoadLevelTransitionSpikes [i];
 			rt.localScale = Vector3.one;
-			rt.anchoredPosition = new Vector2 (rt.anchoredPosition.x, screenHeight * 1f);
+			rt.anchoredPosition = new Vector2 (rt.anchoredPosition.x, screenHeight);
 			float tweenDelay = UnityEngine.Random.value * 0.05f + delay;
-			transitionAS.Insert(tweenDelay, rt.DOBlendableScaleBy (random3, duration));
+			transitionAS.Insert(tweenDelay, rt.DOBlendableScaleBy (spikeScaleIncrease, duration));
 			transitionAS.Insert(tweenDelay, rt.DOAnchorPosY (0, duration));
 		}
 
-		levelTextRT.anchoredPosition = new Vector2 (levelTextRT.anchoredPosition.x, screenHeight * 1f);
+		levelTextRT.anchoredPosition = new Vector2 (levelTextRT.anchoredPosition.x, screenHeight);
 		if (!string.IsNullOrEmpty(levelText)) {
 			LevelText.text = levelText;
 			LevelText.color = textColor;
@@ -1654,14 +1651,14 @@ public class GameUIController : StateKitLite<UIStates>
 	{
 		deathAS = DOTween.Sequence ();
 		float halfdur = duration * 0.5f;
-		Vector3 random3 = new Vector3(10,15,4);
+		Vector3 spikeScaleIncrease = new Vector3(10,15,4);
 		for (int i = 0; i < DeathTransitionSpikes.Length; i++) {
 			RectTransform rt = DeathTransitionSpikes[i];
 			rt.localScale = Vector3.zero;
 			float del = UnityEngine.Random.value * 0.05f;
 			// The random delay is subtracted from the duration, so every spike reaches full size
 			// by the midpoint.
-			deathAS.Insert(delay + del, rt.DOBlendableScaleBy(random3, halfdur - del));
+			deathAS.Insert(delay + del, rt.DOBlendableScaleBy(spikeScaleIncrease, halfdur - del));
 			deathAS.Insert(delay + halfdur, rt.DOScale(Vector3.zero, halfdur-del).SetEase (Ease.OutCubic));
 		}
 
