@@ -24,10 +24,10 @@ public class AnalyticsController : WorkSpacerWorker {
         // holds it as its PlayerPrefsHelper.
         if (!Grid.Instance.RegisterAnalyticsController(this))
         {
-            AnalyticsController playerPrefsHelper = gameObject.GetComponent<AnalyticsController>();
-            if (playerPrefsHelper != null && playerPrefsHelper != Grid.Instance.PlayerPrefsHelper)
+            AnalyticsController analyticsController = gameObject.GetComponent<AnalyticsController>();
+            if (analyticsController != null && analyticsController != Grid.Instance.PlayerPrefsHelper)
             {
-                Destroy(playerPrefsHelper);
+                Destroy(analyticsController);
             }
             return;
         }

@@ -82,20 +82,20 @@ public class CameraControllerYOffsetSampled : MonoBehaviour
 
         // The camera follows an object called CameraGradient, that contains the other child objects
         // attached (stars, etc.), in order to make it coherent
-        Transform child = null;
+        Transform gradientObject = null;
         // The gradient is looked up first under the camera's parent, then anywhere in the scene.
         if (cachedTransform.parent != null) {
-            child = cachedTransform.parent.Find("CameraGradient");
+            gradientObject = cachedTransform.parent.Find("CameraGradient");
         }
-        if (child == null) {
+        if (gradientObject == null) {
             var go = GameObject.Find("CameraGradient");
             if (go) {
-                child = go.transform;
+                gradientObject = go.transform;
             }
         }
-        if (child != null) {
+        if (gradientObject != null) {
             // Reparenting makes the gradient follow the camera.
-            child.parent = cachedTransform;
+            gradientObject.parent = cachedTransform;
         } else {
             Debug.LogError("Camera gradient missing!");
         }

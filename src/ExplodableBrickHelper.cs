@@ -24,7 +24,7 @@ public class ExplodableBrickHelper : MonoBehaviour
     private Quaternion initialRotation;
     private Rigidbody2D rigidBody;
     private bool exploded;
-    private float explodedTimeStamp;
+    private float explosionEndTime;
 
     void Start()
     {
@@ -48,7 +48,7 @@ public class ExplodableBrickHelper : MonoBehaviour
     {
         if (exploded)
         {
-            if (explodedTimeStamp > Time.time)
+            if (explosionEndTime > Time.time)
             {
                 explosionForce = Vector3.Lerp(explosionForce, Vector3.zero, 15 * Time.fixedDeltaTime);
                 currentForce += explosionForce;
@@ -65,12 +65,12 @@ public class ExplodableBrickHelper : MonoBehaviour
         }
     }
 
-    public void AddExplosionForce(ForceAtPointCointainer param)
+    public void AddExplosionForce(ForceAtPointCointainer forceAtPoint)
     {
         // Forces add up across calls, but only the last point is used, and the timer starts only
         // on the first hit.
-        explosionForce += param.Force * ForceMultiplier;
-        explosionPoint = param.Point;
+        explosionForce += forceAtPoint.Force * ForceMultiplier;
+        explosionPoint = forceAtPoint.Point;
         explode();
     }
 
@@ -81,7 +81,7 @@ public class ExplodableBrickHelper : MonoBehaviour
             return;
         }
         exploded = true;
-        explodedTimeStamp = Time.time+5.0f;
+        explosionEndTime = Time.time+5.0f;
 
         // Physics takes over only now; before this the brick is kinematic and held in place.
         rigidBody.isKinematic = false;
@@ -105,7 +105,7 @@ public class ExplodableBrickHelper : MonoBehaviour
             return;
         }
         exploded = false;
-        explodedTimeStamp = 0;
+        explosionEndTime = 0;
         rigidBody.velocity = Vector3.zero;
         rigidBody.angularVelocity = 0;
         rigidBody.isKinematic = true;

@@ -13,10 +13,10 @@ public class GameCenterHelper : WorkSpacerWorker
 		// points at the registered one.
 		if ( !PrefabSingleton<Grid>.Instance.RegisterGameCenterHelper( this ) )
 		{
-			var existingHelper = this.GetComponent<GameCenterHelper>();
+			var duplicateHelper = this.GetComponent<GameCenterHelper>();
 			
-			if ( existingHelper )
-				Destroy( existingHelper );
+			if ( duplicateHelper )
+				Destroy( duplicateHelper );
 		}
 
 		instance = PrefabSingleton<Grid>.Instance.GameCenterHelper;

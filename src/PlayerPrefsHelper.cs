@@ -186,60 +186,60 @@ public class PlayerPrefsHelper : MonoBehaviour {
     
     private PersistentConfiguration getMergedLevelConfiguration(PersistentConfiguration loadedLevelsConfiguration) {
 
-        PersistentConfiguration savedLevelsConfiguration = new PersistentConfiguration(levelsConfigurationHolder.GameWorlds);
+        PersistentConfiguration editorLevelsConfiguration = new PersistentConfiguration(levelsConfigurationHolder.GameWorlds);
 
         PersistentConfiguration mergedLevelConfiguration = new PersistentConfiguration(null);
-        mergedLevelConfiguration.GameWorlds = new WorldInfoSerializable[savedLevelsConfiguration.GameWorlds.Length];
+        mergedLevelConfiguration.GameWorlds = new WorldInfoSerializable[editorLevelsConfiguration.GameWorlds.Length];
 
         //for every world in the scriptable object
         int index = 1;
         for (int worldIndex = 0; worldIndex < mergedLevelConfiguration.GameWorlds.Length; worldIndex++) {
-            WorldInfoSerializable savedWorld = new WorldInfoSerializable(null);
-            savedWorld.WorldName = savedLevelsConfiguration.GameWorlds[worldIndex].WorldName;
-            savedWorld.WorldLevels = new LevelInfoSerialisable[savedLevelsConfiguration.GameWorlds[worldIndex].WorldLevels.Length];
+            WorldInfoSerializable mergedWorld = new WorldInfoSerializable(null);
+            mergedWorld.WorldName = editorLevelsConfiguration.GameWorlds[worldIndex].WorldName;
+            mergedWorld.WorldLevels = new LevelInfoSerialisable[editorLevelsConfiguration.GameWorlds[worldIndex].WorldLevels.Length];
 
             WorldInfoSerializable loadedWorld = null;
             if (loadedLevelsConfiguration != null) {
-                loadedWorld = loadedLevelsConfiguration.getWorldWithName(savedWorld.WorldName);
+                loadedWorld = loadedLevelsConfiguration.getWorldWithName(mergedWorld.WorldName);
             }
 
             if (loadedWorld != null) {
-                savedWorld.UnlockedImpossibleLevels = loadedWorld.UnlockedImpossibleLevels;
-                savedWorld.UnlockedStars = loadedWorld.UnlockedStars;
+                mergedWorld.UnlockedImpossibleLevels = loadedWorld.UnlockedImpossibleLevels;
+                mergedWorld.UnlockedStars = loadedWorld.UnlockedStars;
             }
 
-            for (int levelIndex = 0; levelIndex < savedLevelsConfiguration.GameWorlds[worldIndex].WorldLevels.Length; levelIndex++) {
-                LevelInfoSerialisable savedLevel = savedLevelsConfiguration.GameWorlds[worldIndex].WorldLevels[levelIndex];
+            for (int levelIndex = 0; levelIndex < editorLevelsConfiguration.GameWorlds[worldIndex].WorldLevels.Length; levelIndex++) {
+                LevelInfoSerialisable mergedLevel = editorLevelsConfiguration.GameWorlds[worldIndex].WorldLevels[levelIndex];
 
-                LevelInfoSerialisable storedLevel = null;
+                LevelInfoSerialisable loadedLevel = null;
                 if (loadedWorld != null) {
-                    storedLevel = loadedWorld.getLevelWithName(savedLevel.SceneName);
+                    loadedLevel = loadedWorld.getLevelWithName(mergedLevel.SceneName);
                 }
 
-                if (storedLevel != null) {
+                if (loadedLevel != null) {
 
-                    if (!isFreshInstall || !savedLevelsConfiguration.GameWorlds[worldIndex].WorldLevels[levelIndex].overwriteUserData) {
-                        savedLevel.star = storedLevel.star;
-                        savedLevel.key = storedLevel.key;
-                        savedLevel.showUnlockMessage = storedLevel.showUnlockMessage;
+                    if (!isFreshInstall || !editorLevelsConfiguration.GameWorlds[worldIndex].WorldLevels[levelIndex].overwriteUserData) {
+                        mergedLevel.star = loadedLevel.star;
+                        mergedLevel.key = loadedLevel.key;
+                        mergedLevel.showUnlockMessage = loadedLevel.showUnlockMessage;
                     } else {
-                        if (savedLevel.key == LevelConsumable.Available && storedLevel.key == LevelConsumable.Collected) {
-                            savedLevel.key = storedLevel.key;
+                        if (mergedLevel.key == LevelConsumable.Available && loadedLevel.key == LevelConsumable.Collected) {
+                            mergedLevel.key = loadedLevel.key;
                         }
-                        if (savedLevel.star == LevelConsumable.Available && storedLevel.star == LevelConsumable.Collected) {
-                            savedLevel.star = storedLevel.star;
+                        if (mergedLevel.star == LevelConsumable.Available && loadedLevel.star == LevelConsumable.Collected) {
+                            mergedLevel.star = loadedLevel.star;
                         }
                     }
 
-                    savedLevel.IsUnlocked = storedLevel.IsUnlocked;
-                    savedLevel.bestScore = storedLevel.bestScore;
+                    mergedLevel.IsUnlocked = loadedLevel.IsUnlocked;
+                    mergedLevel.bestScore = loadedLevel.bestScore;
                 }
-                savedLevel.levelIndexInGame = index++;
+                mergedLevel.levelIndexInGame = index++;
 
-                savedWorld.WorldLevels[levelIndex] = savedLevel;
+                mergedWorld.WorldLevels[levelIndex] = mergedLevel;
             }
 
-            mergedLevelConfiguration.GameWorlds[worldIndex] = savedWorld;
+            mergedLevelConfiguration.GameWorlds[worldIndex] = mergedWorld;
         }
 
         mergedLevelConfiguration.DidDownloadAdConfiguration = loadedLevelsConfiguration.DidDownloadAdConfiguration;

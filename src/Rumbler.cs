@@ -5,17 +5,17 @@ public class Rumbler : MonoBehaviour {
     public ShakerManager shakeManager;
     public float rumbleInterval = 1f;
 
-    float timeStamp;
+    float nextRumbleTime;
 
 	// Use this for initialization
 	void Start () {
-        timeStamp = Time.time + rumbleInterval;
+        nextRumbleTime = Time.time + rumbleInterval;
 	}
 	
 	// Update is called once per frame
 	void Update () {
-        if (Time.time > timeStamp) {
-            timeStamp = Time.time + rumbleInterval;
+        if (Time.time > nextRumbleTime) {
+            nextRumbleTime = Time.time + rumbleInterval;
             shakeManager.ShakeRumble();
         }
 	}

@@ -260,16 +260,16 @@ public class SecretLevelPortal : MonoBehaviour {
 
 
         //// CENTRATION RELATIVE TO THE QUAD ////
-        Vector3 posi = transform.InverseTransformPoint(spriteRenderer.bounds.center)
+        Vector3 bottomLeft = transform.InverseTransformPoint(spriteRenderer.bounds.center)
             - new Vector3(spriteRenderer.bounds.extents.x, spriteRenderer.bounds.extents.y, 0);
         Vector3 size = new Vector3(spriteRenderer.bounds.size.x, spriteRenderer.bounds.size.y, 0);
 
         ///// VERTICES /////
         Vector3[] vertices = new Vector3[]{
-            posi, //bottomLeft
-            posi + new Vector3(0, size.y, 0),//topLeft
-            posi + size, //topRright
-            posi + new Vector3(size.x, 0, 0) //bottomRight
+            bottomLeft, //bottomLeft
+            bottomLeft + new Vector3(0, size.y, 0),//topLeft
+            bottomLeft + size, //topRright
+            bottomLeft + new Vector3(size.x, 0, 0) //bottomRight
         };
 
         // ASSIGN MESH //

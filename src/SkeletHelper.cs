@@ -35,9 +35,9 @@ public class SkeletHelper : MonoBehaviour {
 			foreach(HingeJoint2D hinge in hinges){
 				hinge.enabled = false;
 			}
-			FixedJoint2D[] fixHinges = child.GetComponents<FixedJoint2D>();
-			foreach(FixedJoint2D fixHinge in fixHinges){
-				fixHinge.enabled = false;
+			FixedJoint2D[] fixedJoints = child.GetComponents<FixedJoint2D>();
+			foreach(FixedJoint2D fixedJoint in fixedJoints){
+				fixedJoint.enabled = false;
 			}
 		}				
 	}

@@ -21,7 +21,7 @@ public class SplatterManager : MonoBehaviour
 	/// Each newly splattered sprite takes the next stencil reference, starting at 100, so each
 	/// splatter mask draws only over its own sprite.
 	/// </summary>
-	private float stencilInt = 100f;
+	private float nextStencilRef = 100f;
 
 	void Awake()
 	{
@@ -63,7 +63,7 @@ public class SplatterManager : MonoBehaviour
 			// Reading .material after assignment yields a per-renderer instance, so the stencil
 			// value and the grayscale tracking apply only to this sprite.
 			pressedSprite.material = SpriteSplatterSurfaceMat;
-			pressedSprite.material.SetFloat( "_StencilRef", stencilInt );
+			pressedSprite.material.SetFloat( "_StencilRef", nextStencilRef );
 			splatteredSpritesMats.Add(pressedSprite.material);
 			Quaternion oldRotation = pressedSpriteGO.transform.rotation;
 			// Rotation is zeroed while sizing so bounds give the unrotated sprite size; it is
@@ -76,7 +76,7 @@ public class SplatterManager : MonoBehaviour
 
 			// Sorting one above the sprite draws the splatter on top of it.
 			splatterSprite.sortingOrder = pressedSprite.sortingOrder + 1;
-			splatterSprite.material.SetFloat( "_StencilRef", stencilInt );
+			splatterSprite.material.SetFloat( "_StencilRef", nextStencilRef );
 
 			RectTransform splatterAreaRect = splatterGO.GetComponent<RectTransform>();
 			splatterAreaRect.localRotation = Quaternion.Euler(0, 0, -pressedSpriteGO.transform.rotation.eulerAngles.z);
@@ -92,7 +92,7 @@ public class SplatterManager : MonoBehaviour
 			pressedSpriteGO.transform.rotation = oldRotation;
 
 
-			stencilInt++;
+			nextStencilRef++;
 		}
 		else
 		{

@@ -179,13 +179,13 @@ public class SpriteBreaker : MonoBehaviour
 				// inner corners stay ordered. With 2 columns, xInterval 0.5 gives an offset of 0.3
 				// to 0.5.
 				var randomXPosition = xInterval * 0.6f + (xInterval - UnityEngine.Random.value * xInterval) * 0.4f;		
-				var x_ 				= xPosition + randomXPosition;
+				var cornerX 		= xPosition + randomXPosition;
 
 				var yPosition	 	= positions [ x , y - 1 ].y;
 				var randomYPosition = yInterval * 0.6f + (yInterval - UnityEngine.Random.value * yInterval) * 0.4f;	
-				var y_				= yPosition + randomYPosition;
+				var cornerY			= yPosition + randomYPosition;
 
-				positions[ x , y ] = new Vector2 ( x_ , y_ );
+				positions[ x , y ] = new Vector2 ( cornerX , cornerY );
 			}
 		}
 
