@@ -340,8 +340,7 @@ public class AdController : Teltavex.WorkSpacer.WorkSpacerWorker
 
 	public bool CanShowIncentivised()
 	{
-		bool isAdAvailiable = HZIncentivizedAd.IsAvailable();
-		return isAdAvailiable;
+		return HZIncentivizedAd.IsAvailable();
 	}
 	#endregion
 	

@@ -83,7 +83,7 @@ public sealed class AvatarController : StateKitLite<AvatarStates>
     public ParticleSystem shieldParticle;
 
     public static float DeathAnimationTime = 1.3f;
-    private float deathEnterTimeStamp = 0.0f;
+    private float deathEndTime = 0.0f;
     private float deathGravity = 0.0f;
 
     public bool GodMode = false;
@@ -144,7 +144,7 @@ public sealed class AvatarController : StateKitLite<AvatarStates>
 
         if (!animationController)
         {
-            animationController = rotatingBackground.gameObject.AddComponent<PlayerSpriteAnimationController>();
+            animationController = rotatingBackground.AddComponent<PlayerSpriteAnimationController>();
         }
 
         //convert speeds from old to new situation with 1.28 higher resolution on an ipad and move speed
@@ -445,8 +445,7 @@ public sealed class AvatarController : StateKitLite<AvatarStates>
         }
 
 
-        WallType collisionType = WallType.None;
-        collisionType = getWallTypeIfColliding(wallDetectionRadius);
+        WallType collisionType = getWallTypeIfColliding(wallDetectionRadius);
         if (currentState == AvatarStates.Death)
         {
             return; // a hazard in reach killed the avatar
@@ -549,8 +548,7 @@ public sealed class AvatarController : StateKitLite<AvatarStates>
     Vector2 addExlosionForceToVector(Vector2 force)
     {
         explosionForce = Vector3.Lerp(explosionForce, Vector3.zero, 15f * Time.fixedDeltaTime);
-        Vector2 resultForce = new Vector2(force.x + explosionForce.x, force.y + explosionForce.y);
-        return resultForce;
+        return new Vector2(force.x + explosionForce.x, force.y + explosionForce.y);
     }
 
     public void addExplosionForceAtPoint(Vector3 force, Vector2 point)
@@ -814,7 +812,7 @@ public sealed class AvatarController : StateKitLite<AvatarStates>
 
     void Death_Enter()
     {
-        deathEnterTimeStamp = Time.time + DeathAnimationTime;
+        deathEndTime = Time.time + DeathAnimationTime;
         NumberOfDeaths++;
         deathExplosion.Play();
         deathGravity = 0;
@@ -853,7 +851,7 @@ public sealed class AvatarController : StateKitLite<AvatarStates>
 
         // After DeathAnimationTime the avatar returns to Idle, which respawns it at the start or
         // at the checkpoint.
-        if (deathEnterTimeStamp < Time.time)
+        if (deathEndTime < Time.time)
         {
             deathExplosion.Stop(true);
             currentState = AvatarStates.Idle;

@@ -181,9 +181,9 @@ public class BombBehaviour : MonoBehaviour
                 var diff = hit.point - (Vector2)transform.position;
                 // Force falls off linearly with distance from the centre and points outward from
                 // the bomb to the hit point.
-                var forceFromPointToCentre = (explosionRangeRadius-hit.distance) * diff.normalized * explosionPower;                
+                var forceFromCentreToPoint = (explosionRangeRadius-hit.distance) * diff.normalized * explosionPower;                
                 print(hit.collider.name);
-                explodableObjectHelper.AddExplosionForce(new ForceAtPointCointainer(forceFromPointToCentre, hit.point));
+                explodableObjectHelper.AddExplosionForce(new ForceAtPointCointainer(forceFromCentreToPoint, hit.point));
                 pushedObjectsThatNeedResetting.Add(hit.collider.gameObject.GetComponent<ExplodableBrickHelper>());
             }
         }
@@ -253,8 +253,7 @@ public class BombBehaviour : MonoBehaviour
     {
         if(gameObject.activeInHierarchy)
         {
-            IEnumerator coroutine = enableOnNextFrame(true);
-            StartCoroutine(coroutine);
+            StartCoroutine(enableOnNextFrame(true));
         }
     }
     
@@ -262,17 +261,16 @@ public class BombBehaviour : MonoBehaviour
     {
         if(gameObject.activeInHierarchy)
         {
-            IEnumerator coroutine = enableOnNextFrame(false);
-            StartCoroutine(coroutine);
+            StartCoroutine(enableOnNextFrame(false));
         }
     }
     
     /// <summary>
     /// The argument is the enabled state to apply; the change waits until the end of the frame.
     /// </summary>
-    private IEnumerator enableOnNextFrame(bool disable)
+    private IEnumerator enableOnNextFrame(bool enable)
     {
         yield return new WaitForEndOfFrame();
-        this.GetComponent<Collider2D>().enabled = disable;
+        this.GetComponent<Collider2D>().enabled = enable;
     }
 }

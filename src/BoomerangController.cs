@@ -17,8 +17,7 @@ public class BoomerangController : MonoBehaviour
     {
         // The cursor's position along the curve drives the position; its movement is left to the
         // cursor component.
-        Vector3 NewPosition = BoomerangCurve.CalculatePosition();
-        BoomerangTransform.position = NewPosition;
+        BoomerangTransform.position = BoomerangCurve.CalculatePosition();
         // Spins by a fixed angle each frame, so the spin speed depends on the frame rate.
         BoomerangTransform.Rotate(0,0,BoomerangRotationSpeed);
     }

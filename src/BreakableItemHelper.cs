@@ -81,8 +81,7 @@ public class BreakableItemHelper : MonoBehaviour
             // Blocks further hits for 0.1 seconds, so one contact cannot count twice. The breaking
             // hit sets no pause.
             waitingForCurrentCollisionToEnd = true;
-            IEnumerator enumerator = resetAfterTriggerEnter();
-            StartCoroutine(enumerator);
+            StartCoroutine(resetAfterTriggerEnter());
         }
     }
 

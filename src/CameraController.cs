@@ -18,11 +18,11 @@ public class CameraController : MonoBehaviour
     
     void Awake()
     {
-        GameObject obj = GameObject.Find("Player");
-        vehicleTransform = obj.transform;
-        player = obj.GetComponent<AvatarController>();
+        GameObject playerObject = GameObject.Find("Player");
+        vehicleTransform = playerObject.transform;
+        player = playerObject.GetComponent<AvatarController>();
         // Camera offset from the player at load, kept while following.
-        delta = transform.position - vehicleTransform.transform.position;
+        delta = transform.position - vehicleTransform.position;
         lastPlayerPosition = vehicleTransform.position;
         
         if (flow_target == null)

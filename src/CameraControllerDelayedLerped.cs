@@ -14,9 +14,9 @@ public class CameraControllerDelayedLerped : MonoBehaviour
     
     void Awake()
     {
-        GameObject obj = GameObject.Find("Player");
-        avatarController = obj.GetComponent<AvatarController>();
-        vehicleTransform = obj.transform;
+        GameObject playerObject = GameObject.Find("Player");
+        avatarController = playerObject.GetComponent<AvatarController>();
+        vehicleTransform = playerObject.transform;
         prevVehiclePosition = vehicleTransform.position;
         // Vertical gap to the player at load, kept while the camera follows.
         initialYDelta = transform.position.y - vehicleTransform.position.y;

@@ -18,8 +18,7 @@ public class CameraControllerInertial : MonoBehaviour
     
     void Awake()
     {
-        GameObject obj = GameObject.Find("Player");
-        vehicleTransform = obj.transform;
+        vehicleTransform = GameObject.Find("Player").transform;
         prevVehiclePosition = vehicleTransform.position;
         initialVehicleYInCameraSpace = transform.InverseTransformPoint(vehicleTransform.position).y;
     }

@@ -8,12 +8,11 @@ public class CameraControllerResort : MonoBehaviour {
     private Vector3 delta;
 
     private void Awake() {
-        var temp = GameObject.Find("Player");
-        vehicleTransform = temp.transform;
+        vehicleTransform = GameObject.Find("Player").transform;
         // The offset is taken against the flow target, which sits 0.005 units above the camera, so
         // in FixedUpdate the target stays there against the player and the spring at zero distance
         // holds the camera by it.
-        delta = transform.position - vehicleTransform.transform.position + new Vector3(0f, 0.005f,0f);
+        delta = transform.position - vehicleTransform.position + new Vector3(0f, 0.005f,0f);
         flow_target.transform.position = transform.position + new Vector3(0f, 0.005f, 0f);
         spring = gameObject.GetComponentInChildren<SpringJoint2D>();
         spring.connectedBody = flow_target.GetComponent<Rigidbody2D>();

@@ -54,9 +54,9 @@ public class DestroyerBehaviour : MonoBehaviour {
         }
     }
 
-    private void enableChildren(bool disable) {
+    private void enableChildren(bool enable) {
         for (int i = 0; i < initialChildren.Length; i++) {
-            initialChildren[i].gameObject.SetActive(disable);
+            initialChildren[i].gameObject.SetActive(enable);
         }
         // initialChildren includes this object's own transform, so the loop above also deactivates
         // the root when hiding; it is reactivated here so the trigger keeps firing.
@@ -115,8 +115,7 @@ public class DestroyerBehaviour : MonoBehaviour {
 
     private void startDestroyer(Collider2D collider) {
         if (!didTrigger && collider.gameObject.CompareTag("Player")) {
-            GameObject player = collider.gameObject;
-            avatarController = player.GetComponent<AvatarController>();
+            avatarController = collider.gameObject.GetComponent<AvatarController>();
             didTrigger = true;
             showDestroyer();
         }
@@ -135,8 +134,7 @@ public class DestroyerBehaviour : MonoBehaviour {
         //Disable collider so it doesn't trigger again.
         GetComponent<BoxCollider2D>().enabled = false;
         enableChildren(true);
-        IEnumerator coroutine = updateWhileTriggered();
-        StartCoroutine(coroutine);
+        StartCoroutine(updateWhileTriggered());
     }
 
     private void resetAndHideDestroyer() {

@@ -147,8 +147,7 @@ public class EndGameDestroyerHazard : MonoBehaviour
         if (rotateObjectHelper != null)
             rotateObjectHelper.enabled = false;
 
-        IEnumerator coroutine = explodeSpriteBreakersDelayed();
-        StartCoroutine(coroutine);
+        StartCoroutine(explodeSpriteBreakersDelayed());
 
         for (int i = 0, length = hazardTrailParticleSystems.Count; i < length; ++i)
 		    hazardTrailParticleSystems[i].Stop();

@@ -35,7 +35,7 @@ public class EndLevelGateController : MonoBehaviour
 		gateShaker = gateTransform.GetComponent<Shaker>();
         // The Shaker is read from the assigned transform, but the gate moves through its parent
         // from here on.
-        gateTransform = gateTransform.parent.transform;
+        gateTransform = gateTransform.parent;
 		initialGatePosition = gateTransform.localPosition;
 		initialSkullPosition = skullTransform.localPosition;
 	}

@@ -20,9 +20,8 @@ public class RockRainController : MonoBehaviour {
     }
 
     Vector3 generateRandomSpawnPosition() {
-        var result = mainCamera.ViewportToWorldPoint(
+        return mainCamera.ViewportToWorldPoint(
             new Vector3(Random.Range(-0.5f, 1.5f), 1f, distanceFromCamera));
-        return result;
     }
 
     // Update is called once per frame

@@ -277,12 +277,12 @@ public class ShieldMotionController : MonoBehaviour {
 
 				// Corners are taken bottom-left, top-left, top-right, bottom-right to match the
 				// triangle order below.
-				Vector3 center1 = new Vector3(cachedSprite.bounds.size.x * points[i, j].x, cachedSprite.bounds.size.y * points[i, j].y);
-				Vector3 center2 = new Vector3(cachedSprite.bounds.size.x * points[i, j + 1].x, cachedSprite.bounds.size.y * points[i, j + 1].y);
-				Vector3 center3 = new Vector3(cachedSprite.bounds.size.x * points[i + 1, j + 1].x, cachedSprite.bounds.size.y * points[i + 1, j + 1].y);
-				Vector3 center4 = new Vector3(cachedSprite.bounds.size.x * points[i + 1, j].x, cachedSprite.bounds.size.y * points[i + 1, j].y);
+				Vector3 bottomLeft = new Vector3(cachedSprite.bounds.size.x * points[i, j].x, cachedSprite.bounds.size.y * points[i, j].y);
+				Vector3 topLeft = new Vector3(cachedSprite.bounds.size.x * points[i, j + 1].x, cachedSprite.bounds.size.y * points[i, j + 1].y);
+				Vector3 topRight = new Vector3(cachedSprite.bounds.size.x * points[i + 1, j + 1].x, cachedSprite.bounds.size.y * points[i + 1, j + 1].y);
+				Vector3 bottomRight = new Vector3(cachedSprite.bounds.size.x * points[i + 1, j].x, cachedSprite.bounds.size.y * points[i + 1, j].y);
 
-				Vector3 center = (center1 + center2 + center3 + center4) / 4f;
+				Vector3 center = (bottomLeft + topLeft + topRight + bottomRight) / 4f;
 
 				go.transform.parent = this.cachedTransform;
 				// bounds.min offsets for a pivot that is not at the corner.
@@ -290,10 +290,10 @@ public class ShieldMotionController : MonoBehaviour {
 				
 				MeshFilter meshFilter = meshRenderer.gameObject.GetComponent<MeshFilter>();
 				meshFilter.mesh.vertices = new Vector3[] {
-					go.transform.InverseTransformPoint(cachedTransform.TransformPoint(cachedSprite.bounds.min + center1)),
-					go.transform.InverseTransformPoint(cachedTransform.TransformPoint(cachedSprite.bounds.min + center2)),
-					go.transform.InverseTransformPoint(cachedTransform.TransformPoint(cachedSprite.bounds.min + center3)),
-					go.transform.InverseTransformPoint(cachedTransform.TransformPoint(cachedSprite.bounds.min + center4))
+					go.transform.InverseTransformPoint(cachedTransform.TransformPoint(cachedSprite.bounds.min + bottomLeft)),
+					go.transform.InverseTransformPoint(cachedTransform.TransformPoint(cachedSprite.bounds.min + topLeft)),
+					go.transform.InverseTransformPoint(cachedTransform.TransformPoint(cachedSprite.bounds.min + topRight)),
+					go.transform.InverseTransformPoint(cachedTransform.TransformPoint(cachedSprite.bounds.min + bottomRight))
 				};
 				meshFilter.mesh.triangles = new int[] { 0, 1, 2, // first triangle
 					2, 3, 0  // second triangle
@@ -310,8 +310,7 @@ public class ShieldMotionController : MonoBehaviour {
 				
 				// The quad primitive comes with a MeshCollider, removed here so shards do not
 				// collide.
-				Collider col = go.GetComponent<MeshCollider>();
-				Destroy(col);
+				Destroy(go.GetComponent<MeshCollider>());
 				
 				Shard shard = new Shard();
 				shard.shardTransform = go.transform;
@@ -325,8 +324,7 @@ public class ShieldMotionController : MonoBehaviour {
 				shard.shardRenderer = meshRenderer;
 				// Roughly half the width plus half the height plus 0.7. A 0.5 by 0.5 shard gives
 				// 1.2.
-				float sizeMultiplier = center.x - center1.x + center.y - center1.y + 0.7f;
-				shard.sizeMultiplier = sizeMultiplier;
+				shard.sizeMultiplier = center.x - bottomLeft.x + center.y - bottomLeft.y + 0.7f;
 				shards[index++] = shard;
 				meshRenderer.enabled = false;
 			}
