@@ -16,21 +16,21 @@ namespace DG.Tweening
 		}
 
 		// p == 1 lands exactly on the end value.
-		static float L(float a, float b, float p) { return p == 1f ? b : a + (b - a) * p; }
-		static Vector2 L(Vector2 a, Vector2 b, float p) { return p == 1f ? b : a + (b - a) * p; }
-		static Vector3 L(Vector3 a, Vector3 b, float p) { return p == 1f ? b : a + (b - a) * p; }
-		static Color L(Color a, Color b, float p) { return p == 1f ? b : a + (b - a) * p; }
+		static float Lerp(float a, float b, float p) { return p == 1f ? b : a + (b - a) * p; }
+		static Vector2 Lerp(Vector2 a, Vector2 b, float p) { return p == 1f ? b : a + (b - a) * p; }
+		static Vector3 Lerp(Vector3 a, Vector3 b, float p) { return p == 1f ? b : a + (b - a) * p; }
+		static Color Lerp(Color a, Color b, float p) { return p == 1f ? b : a + (b - a) * p; }
 
 		public static Tweener DOMove(this Transform target, Vector3 endValue, float duration)
 		{
 			Vector3 from = default(Vector3);
-			return To(target, duration, () => from = target.position, p => target.position = L(from, endValue, p));
+			return To(target, duration, () => from = target.position, p => target.position = Lerp(from, endValue, p));
 		}
 
 		public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
 		{
 			Vector3 from = default(Vector3);
-			return To(target, duration, () => from = target.localPosition, p => target.localPosition = L(from, endValue, p));
+			return To(target, duration, () => from = target.localPosition, p => target.localPosition = Lerp(from, endValue, p));
 		}
 
 		public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration)
@@ -39,7 +39,7 @@ namespace DG.Tweening
 			return To(target, duration, () => from = target.localPosition.x, p =>
 			{
 				Vector3 v = target.localPosition;
-				target.localPosition = new Vector3(L(from, endValue, p), v.y, v.z);
+				target.localPosition = new Vector3(Lerp(from, endValue, p), v.y, v.z);
 			});
 		}
 
@@ -49,14 +49,14 @@ namespace DG.Tweening
 			return To(target, duration, () => from = target.localPosition.y, p =>
 			{
 				Vector3 v = target.localPosition;
-				target.localPosition = new Vector3(v.x, L(from, endValue, p), v.z);
+				target.localPosition = new Vector3(v.x, Lerp(from, endValue, p), v.z);
 			});
 		}
 
 		public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
 		{
 			Vector3 from = default(Vector3);
-			return To(target, duration, () => from = target.localScale, p => target.localScale = L(from, endValue, p));
+			return To(target, duration, () => from = target.localScale, p => target.localScale = Lerp(from, endValue, p));
 		}
 
 		public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
@@ -69,7 +69,7 @@ namespace DG.Tweening
 				{
 					case RotateMode.WorldAxisAdd: target.rotation = Quaternion.Euler(endValue * p) * from; break;
 					case RotateMode.LocalAxisAdd: target.rotation = from * Quaternion.Euler(endValue * p); break;
-					case RotateMode.FastBeyond360: target.rotation = Quaternion.Euler(L(fromEuler, endValue, p)); break;
+					case RotateMode.FastBeyond360: target.rotation = Quaternion.Euler(Lerp(fromEuler, endValue, p)); break;
 					default: target.rotation = p == 1f ? Quaternion.Euler(endValue) : Quaternion.SlerpUnclamped(from, Quaternion.Euler(endValue), p); break;
 				}
 			});
@@ -134,7 +134,7 @@ namespace DG.Tweening
 			{
 				float f = Mathf.Clamp01(p) * (points.Length - 1);
 				int i = Math.Min((int)f, points.Length - 2);
-				Vector3 o = L(points[i], points[i + 1], f - i);
+				Vector3 o = Lerp(points[i], points[i + 1], f - i);
 				if (snapping) o = new Vector3(Mathf.Round(o.x), Mathf.Round(o.y), 0f);
 				target.localPosition = from + o;
 			});
@@ -158,21 +158,21 @@ namespace DG.Tweening
 		{
 			float from = 0f;
 			return To(target, duration, () => from = target.anchoredPosition.x,
-				p => target.anchoredPosition = new Vector2(L(from, endValue, p), target.anchoredPosition.y));
+				p => target.anchoredPosition = new Vector2(Lerp(from, endValue, p), target.anchoredPosition.y));
 		}
 
 		public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration)
 		{
 			float from = 0f;
 			return To(target, duration, () => from = target.anchoredPosition.y,
-				p => target.anchoredPosition = new Vector2(target.anchoredPosition.x, L(from, endValue, p)));
+				p => target.anchoredPosition = new Vector2(target.anchoredPosition.x, Lerp(from, endValue, p)));
 		}
 
 		public static Tweener DOFade(this AudioSource target, float endValue, float duration)
 		{
 			float from = 0f;
 			endValue = Mathf.Clamp01(endValue);
-			return To(target, duration, () => from = target.volume, p => target.volume = L(from, endValue, p));
+			return To(target, duration, () => from = target.volume, p => target.volume = Lerp(from, endValue, p));
 		}
 
 		// Completes the live tweens whose target is this component; returns how many.
@@ -185,20 +185,20 @@ namespace DG.Tweening
 		{
 			Vector2 from = default(Vector2);
 			return To(target, duration, () => from = target.GetTextureOffset(property),
-				p => target.SetTextureOffset(property, L(from, endValue, p)));
+				p => target.SetTextureOffset(property, Lerp(from, endValue, p)));
 		}
 
 		public static Tweener DOColor(this Graphic target, Color endValue, float duration)
 		{
 			Color from = default(Color);
-			return To(target, duration, () => from = target.color, p => target.color = L(from, endValue, p));
+			return To(target, duration, () => from = target.color, p => target.color = Lerp(from, endValue, p));
 		}
 
 		public static Tweener DOFillAmount(this Image target, float endValue, float duration)
 		{
 			float from = 0f;
 			endValue = Mathf.Clamp01(endValue);
-			return To(target, duration, () => from = target.fillAmount, p => target.fillAmount = L(from, endValue, p));
+			return To(target, duration, () => from = target.fillAmount, p => target.fillAmount = Lerp(from, endValue, p));
 		}
 
 		// Writes endValue in from the left; the rest shows the old text, or random characters of the

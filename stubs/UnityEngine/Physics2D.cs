@@ -58,9 +58,8 @@ namespace UnityEngine
             foreach (Collider2D c in Object.FindObjectsOfType<Collider2D>())
             {
                 if (c == null || !c.enabled) continue;
-                Rigidbody2D rb = c.attachedRigidbody;
                 cols.Add(c);
-                bodies.Add(rb);
+                bodies.Add(c.attachedRigidbody);
                 shapes.Add(c.WorldShape());
             }
             int n = cols.Count;

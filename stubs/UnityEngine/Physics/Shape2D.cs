@@ -10,8 +10,8 @@ namespace UnityEngine
         public Vector2 c, ax, ay, h;   // centre; box axes (unit) and half extents
         public float r;                // circle radius
 
-        public Vector2 Min { get { var e = Extent(); return c - e; } }
-        public Vector2 Max { get { var e = Extent(); return c + e; } }
+        public Vector2 Min { get { return c - Extent(); } }
+        public Vector2 Max { get { return c + Extent(); } }
         Vector2 Extent()
         {
             if (circle) return new Vector2(r, r);
