@@ -73,7 +73,7 @@ public static class GameSetup {
 			Host.RegisterScene(ForestLevels[i], () => LevelScenes.BuildLevel(secret));
 		}
 		for (int i = 0; i < DungeonLevels.Length; i++) {
-			string secret = SecretLevels[4 + i];
+			string secret = SecretLevels[ForestLevels.Length + i];
 			Host.RegisterScene(DungeonLevels[i], () => LevelScenes.BuildLevel(secret));
 		}
 		foreach (string level in SecretLevels) {
